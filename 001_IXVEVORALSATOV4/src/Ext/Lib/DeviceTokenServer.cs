@@ -14,7 +14,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
         private readonly DeviceTokenServiceArgument _ServiceArgument;
 
-        private readonly Interoper.UCDEInteroper _UCDEInteroper;
+        private readonly UCDEInteroper _UCDEInteroper;
 
         private readonly Func<string, string, long> _AggregationModelSetString;
 
@@ -23,7 +23,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
         private string _DeviceToken = string.Empty;
         #region - Constructor
 
-        public DeviceTokenServer(DeviceTokenServiceArgument argument, Interoper.UCDEInteroper ucdeInteroper, Func<string, string, long> aggregationModelSetString)
+        public DeviceTokenServer(DeviceTokenServiceArgument argument, UCDEInteroper ucdeInteroper, Func<string, string, long> aggregationModelSetString)
         {
             _ServiceArgument = argument;
 

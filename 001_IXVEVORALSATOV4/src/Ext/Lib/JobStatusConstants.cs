@@ -13,6 +13,14 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             Stopped = 5
         }
 
+        // IPP printer-state values (RFC 8011).
+        public enum IPP_PRINTER_STATE
+        {
+            IDLE = 3,
+            PROCESSING = 4,
+            STOPPED = 5
+        }
+
         // Translation of ipp status code.
         [Flags]
         public enum IppStatusCodeFlagBit

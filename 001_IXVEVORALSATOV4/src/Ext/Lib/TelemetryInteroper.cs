@@ -8,6 +8,7 @@ using IXVEVO.UCDE.Shared;
 using IXVEVO.OneDriver.Log4NetLogger;
 using System.Collections.Generic;
 using IXVEVO.OneDriver.Telemetry.Lib;
+using TelemetryEvent = IXVEVO.OneDriver.Telemetry.Lib.TelemetryEvent;
 using SEC.Utility;
 using Windows.Security.ExchangeActiveSyncProvisioning;
 using System.Text.RegularExpressions;

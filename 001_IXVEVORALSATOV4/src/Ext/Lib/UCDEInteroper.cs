@@ -463,6 +463,14 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             return ret;
         }
 
+        /// <summary>
+        /// The companion app's token of the given scope for the printer; empty when it gives none.
+        /// </summary>
+        public Task<string> GetDeviceToken(string scope, string printerUUID)
+        {
+            return _UCDEAppServiceInteroper.RequestDeviceToken(scope, printerUUID);
+        }
+
         public async Task<bool> IsSupportedCommand(string commandName)
         {
             return await _UCDEAppServiceInteroper.IsSupportedCommand(commandName);
