@@ -62,7 +62,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             try
             {
                 // Minimized & destination mode
-                string jobId = envElement.XPathSelectElement("//JOB_ID")?.Value.ToString();
+                string jobId = envElement?.XPathSelectElement("//JOB_ID")?.Value.ToString();
                 _Log.I("LaunchSmartApp()");
                 _Log.D(AppServiceUriBuilder.GetCMD_LaunchAppWithMinimizedAndDestination(jobId).ToString());
                 await Launcher.LaunchUriAsync(AppServiceUriBuilder.GetCMD_LaunchAppWithMinimizedAndDestination(jobId));
@@ -224,10 +224,9 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             if (string.Compare(jobTelemetry,"true",true) == 0)
             {
                 saveTelemetryData = true;
-                // A named mutex created with initial ownership lets another process wait until
-                // this session's result file is written. The WaitOne on an already-owned mutex
-                // only increments the recursion count.
-                telemetryWaitMutex = new System.Threading.Mutex(true, resultFileName);
+                // The named mutex, taken once by WaitOne, lets another process wait until this
+                // session's result file is written.
+                telemetryWaitMutex = new System.Threading.Mutex(false, resultFileName);
                 telemetryWaitMutex.WaitOne();
                 _Log.I("[CreateReceivingSession] TelemetryWaitMutex created, and do work..");
             }
