@@ -21,8 +21,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
     {
         #region - Private member Variables
 
-        private static PrinterExtensionManager manager;
-        private static PrinterExtensionContext printerExtensionContext;
+        private PrinterExtensionManager manager;
+        private PrinterExtensionContext printerExtensionContext;
 
         private string queueName;
 
