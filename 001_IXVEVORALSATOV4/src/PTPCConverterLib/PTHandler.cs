@@ -860,7 +860,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                 }
                             }
                         }
-                        IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature ftInputBin = IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature.CreateFeature(FT_PageInputBin, psfPrefix, pskNamespace);
+                        IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature ftInputBin = IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature.CreateFeature(FT_PageInputBin, pskPrefix, pskNamespace);
                         ftInputBin.SetOption(OPT_LFP_AUTO, IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaOption.CreateOption(OPT_LFP_AUTO, vendorPrefix, vendorNamespace));
                         PT.SetFeature(FT_PageInputBin, ftInputBin);
                     }
