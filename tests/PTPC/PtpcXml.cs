@@ -40,6 +40,20 @@ namespace IXVEVO.Tests.PTPC
 </psf:PrintCapabilities>");
         }
 
+        /// <summary>Product caps: CID1 (PS first, dyMargin 100 over its product type's 70, devCap Cat1).</summary>
+        internal static XElement ProductCaps()
+        {
+            return XElement.Parse("<Caps><CIDs><CID name='CID1' productTypes='Product_PS,Product_PCL6' dyMargin='100' devCap='Cat1'/></CIDs>" +
+                "<ProductTypes><ProductType name='Product_PS' dyMargin='70' outDirection='FACEUP'/></ProductTypes></Caps>");
+        }
+
+        /// <summary>Value of the sub-property parent/child of a top-level property, or null.</summary>
+        internal static string SubValue(XElement doc, string parent, string child)
+        {
+            XElement p = doc.Elements(Psf + "Property").FirstOrDefault(e => ((string)e.Attribute("name")).EndsWith(":" + parent));
+            return (string)p?.Elements(Psf + "Property").FirstOrDefault(e => ((string)e.Attribute("name")).EndsWith(":" + child))?.Element(Psf + "Value");
+        }
+
         internal static XElement Feature(XElement doc, string local)
         {
             return doc.Elements(Psf + "Feature").FirstOrDefault(e => ((string)e.Attribute("name")).EndsWith(":" + local));
