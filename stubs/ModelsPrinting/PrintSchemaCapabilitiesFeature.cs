@@ -20,9 +20,9 @@ namespace IXVEVO.OneDriver.V4.UCDE.ModelsPrinting
             _Owner = owner;
         }
 
-        /// <summary>A detached feature with its selection type and display name.</summary>
+        /// <summary>A detached feature with its selection type and display name; the flag is accepted for the callers' form.</summary>
         public static PrintSchemaCapabilitiesFeature CreateFeature(string localName, string prefix, string namespaceUri,
-            PrintSchemaSelectionType selectionType, string displayName, bool isSubFeature)
+            PrintSchemaSelectionType selectionType, string displayName, bool flag)
         {
             XmlElement e = PrintSchemaXml.Create("Feature", localName, prefix, namespaceUri);
             PrintSchemaProperty selection = PrintSchemaProperty.CreateProperty("SelectionType", "psf", PrintSchemaXml.Psf, typeof(string), null);

@@ -53,16 +53,19 @@ namespace IXVEVO.Tests.PTPC
         }
 
         [Fact]
-        public void StandardPT_WithoutTrayDataTurnsAutoRotationOff()
+        public void StandardPT_BuiltPCTakesUserFormAndTurnsAutoRotationOffWithoutTrayData()
         {
-            XElement intPT = XElement.Parse(PT("ns0000:PageRotate=ns0000:AutoRotate").ToString().Replace("psk:AutoSelect", "ns0000:LFP_AUTOMATIC"));
+            XElement intPT = XElement.Parse(PT("ns0000:PageRotate=ns0000:AutoRotate").ToString()
+                .Replace("psk:AutoSelect", "ns0000:LFP_AUTOMATIC").Replace("psk:NorthAmericaLetter", "ns0000:UserForm1"));
             PTPCConvertLib lib = new PTPCConvertLib(intPT, PC());
             lib.Initialize();
             XElement pt = lib.ConvertToStandardPT((XElement)null);
             Assert.Equal("ns0000:NoRotation", Selected(pt, "PageRotate"));
             Assert.Equal("psk:PageInputBin", (string)Feature(pt, "PageInputBin").Attribute("name"));
             Assert.Equal("ns0000:LFP_AUTO", Selected(pt, "PageInputBin"));
-            Assert.Equal("", Constraint(XElement.Load(lib.StandardPCSchema.GetReadStream()), "PageInputBin", "LFP_AUTO"));
+            XElement pc = XElement.Load(lib.StandardPCSchema.GetReadStream());
+            Assert.Equal("", Constraint(pc, "PageInputBin", "LFP_AUTO"));
+            Assert.Equal("", Constraint(pc, "PageMediaSize", "UserForm1"));
         }
 
         [Fact]
