@@ -24,25 +24,26 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
         public GeneralConfirmationView()
         {
             InitializeComponent();
+            this.Loaded += new RoutedEventHandler(OnLoaded);
 
+            MUIInteroper.Instance.InitializeMUIHelper();
             _Message = "";
             _PrimaryButtonContent = MUIHelper.Instance.GetString("YES");
             _SecondaryButtonContent = MUIHelper.Instance.GetString("NO");
 
-            MUIInteroper.Instance.InitializeMUIHelper();
             this.FlowDirection = MUIHelper.Instance.IsRightToLeft() ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
         }
 
         public GeneralConfirmationView(string message)
         {
             _Message = message;
+            MUIInteroper.Instance.InitializeMUIHelper();
             _PrimaryButtonContent = MUIHelper.Instance.GetString("YES");
             _SecondaryButtonContent = MUIHelper.Instance.GetString("NO");
 
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(OnLoaded);
 
-            MUIInteroper.Instance.InitializeMUIHelper();
             this.FlowDirection = MUIHelper.Instance.IsRightToLeft() ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
         }
         #endregion

@@ -110,6 +110,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             // The work that may show, print or reopen destination selection waits for Loaded, so
             // the window's named parts exist by then.
             Loaded += OnLoaded;
+            Closed += (s, e) => (DataContext as PrintConfirmationViewModel)?.StopMonitoringStatus();
             _PrinterExtensionInteroper = printerExtensionInteroper;
 
             MUIInteroper.Instance.InitializeMUIHelper();
@@ -267,6 +268,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             dialog.Owner = this;
             dialog.Closed += OnDialogClosed;
             dialog.Activated += OnDialogShowing;
+            dialog.ui_CheckShowAlways.IsChecked = ui_AlwaysDisplay.IsChecked;
             // The Always-display box is copied only when the help dialog returns true; cancelling
             // keeps the current choice.
             var ret = dialog.ShowDialog();
@@ -294,7 +296,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 bool newEnvFromUPB = PTModel.GetNewEnvDestAutoSet(pt);
                 // The auto-set flag is read from the print ticket before it is cleared in the
                 // driver, so this job still sees it once.
-                _PrinterExtensionInteroper.SetNewEnvDestAutosetFromUPB(false);
+                _PrinterExtensionInteroper?.SetNewEnvDestAutosetFromUPB(false);
                 bool showPrintingTo = PTModel.GetShowPrintingTo(pt);
                 
                 PTModel model = new PTModel(pt, _UUID);
@@ -362,6 +364,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             var backupPT = _CurrentDevicePT;
             XElement updatedPT = _CurrentDevicePT;
             var pikcupUpdated = false;
+            var ipUpdated = false;
 
             if (isDialogShown)
             {
@@ -374,6 +377,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     _CurrentDevicePT = vm.Model.UpdatedPTXml;
                     backupPT = _CurrentDevicePT;
                     updatedPT= _CurrentDevicePT;
+                    ipUpdated = true;
                 }
 
                 // if device available and device set private pickup
@@ -420,10 +424,10 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 }
                 else
                 {
-                    if(pikcupUpdated)
+                    if(pikcupUpdated || ipUpdated)
                     {
                         // The result is rebuilt, not edited, so only its print ticket is swapped
-                        // for the one with the new pickup setting.
+                        // for the one with the new pickup setting or printer address.
                         var tempDestinationResult = new DestinationDeviceInfoArgument(_DestinationResult.Deviceinfo, _DestinationResult.DialogResult,
                             _DestinationResult.IsSaveCurrentValue, updatedPT.ToString(), _DestinationResult.IsUpdated);
                         _DestinationResult = tempDestinationResult;
