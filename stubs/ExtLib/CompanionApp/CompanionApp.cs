@@ -55,6 +55,8 @@ namespace CompanionAppStandIn
             { CMD.CMDKEY_RELOAD_DEVICE_CAP, r => WithPrinter(PrinterUUIDOf(r), p => Reply(true, null)) },
             { CMD.CMDKEY_RELOAD_DEVICE_CAP_TASK, r => Reply(Printers.Count > 0, "NoPrinter") },
             { CMD.CMDKEY_GET_DEVICE_TOKEN, GetDeviceToken },
+            { CMD.CMDKEY_GET_REMOTE_PRINTER_STATUS, r => WithPrinter(Text(r, AppServiceCommandKey.PrivatePickup.PrinterUUID), p => Reply(true, null, "Value", new Newtonsoft.Json.Linq.JObject { ["state"] = p.Status, ["state-reasons"] = new Newtonsoft.Json.Linq.JArray(p.StateReasons.Select(s => new Newtonsoft.Json.Linq.JObject { ["reason"] = s })) }.ToString())) },
+            { CMD.CMDKEY_FIND_PRINTER, FindPrinter },
         };
 
         static CompanionApp()
@@ -204,6 +206,21 @@ namespace CompanionAppStandIn
             }
             PrintedJobs.Add(Text(request, AppServiceCommandKey.Delivery.JobUniqueID));
             return Reply(true, null, AppServiceCommandKey.Delivery.SaveCloudJob, SaveCloudJob);
+        }
+
+        /// <summary>Finds the ticket's printer on the local network: its current address when it is reachable there.</summary>
+        private static ValueSet FindPrinter(ValueSet request)
+        {
+            return WithPrinter(PrinterUUIDOf(request), p =>
+            {
+                bool found = !string.IsNullOrEmpty(p.IPAddress) && p.Status != "Offline";
+                XElement pt = XElement.Parse(Text(request, AppServiceCommandKey.PrivatePickup.PT));
+                if (found)
+                {
+                    SetParameterInit(pt, "JobLocalNW_Device_IPAddress", p.IPAddress);
+                }
+                return Reply(true, null, "Value", found, AppServiceCommandKey.PrivatePickup.PT, pt.ToString());
+            });
         }
 
         private static ValueSet GetDeviceToken(ValueSet request)

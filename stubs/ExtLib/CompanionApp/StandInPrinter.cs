@@ -10,6 +10,8 @@ namespace CompanionAppStandIn
         public string IPAddress { get; set; } = string.Empty;
         /// <summary>Ready, Warning, Error or Offline.</summary>
         public string Status { get; set; } = "Ready";
+        /// <summary>State reasons the printer reports (e.g. printOnTheGoEnabled, media-low-warning).</summary>
+        public System.Collections.Generic.List<string> StateReasons { get; set; } = new System.Collections.Generic.List<string>();
         public string Location { get; set; } = string.Empty;
         public string Organization { get; set; } = string.Empty;
         /// <summary>SMB or Personal.</summary>

@@ -22,5 +22,6 @@ namespace IXVEVO.UCDE.Shared
         public const string CMDKEY_RELOAD_DEVICE_CAP_TASK = "ReloadDeviceCapTask";
         public const string CMDKEY_GET_DEVICE_TOKEN = "GetDeviceToken";
         public const string CMDKEY_GET_REMOTE_PRINTER_STATUS = "GetRemotePrinterStatus";
+        public const string CMDKEY_FIND_PRINTER = "FindPrinter";
     }
 }

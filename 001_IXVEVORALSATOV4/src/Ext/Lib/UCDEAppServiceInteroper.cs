@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -83,6 +84,29 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 AppServiceCommandKey.PrivatePickup.PrinterUUID, printerUUID);
             string token;
             return IsSuccess(reply) && reply.TryGetValue(AppServiceCommandKey.Device.Token, out token) ? token ?? string.Empty : string.Empty;
+        }
+
+        /// <summary>
+        /// The app's status JSON for a remote printer ("state", "state-reasons"); throws when it
+        /// gives none.
+        /// </summary>
+        public async Task<string> RequestRemotePrinterStatus(string uuid)
+        {
+            Dictionary<string, string> reply = await SendCommandAsync(CMD.CMDKEY_GET_REMOTE_PRINTER_STATUS, AppServiceCommandKey.PrivatePickup.PrinterUUID, uuid);
+            return reply["Value"];
+        }
+
+        /// <summary>
+        /// Asks the app to find the ticket's printer on the local network: the ticket with its
+        /// current address, and whether it was found.
+        /// </summary>
+        public async Task<Tuple<XElement, bool>> RequestFindPrinter(XElement pt)
+        {
+            Dictionary<string, string> reply = await SendCommandAsync(CMD.CMDKEY_FIND_PRINTER, AppServiceCommandKey.PrivatePickup.PT, pt);
+            string updatedPT;
+            return IsSuccess(reply) && reply.TryGetValue(AppServiceCommandKey.PrivatePickup.PT, out updatedPT)
+                ? Tuple.Create(XElement.Parse(updatedPT), IsTrue(reply, "Value"))
+                : Tuple.Create<XElement, bool>(null, false);
         }
         #endregion
     }

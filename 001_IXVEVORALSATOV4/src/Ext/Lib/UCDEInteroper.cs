@@ -476,6 +476,16 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             return await _UCDEAppServiceInteroper.IsSupportedCommand(commandName);
         }
 
+        public Task<string> GetRemotePrinterStatus(string uuid)
+        {
+            return _UCDEAppServiceInteroper.RequestRemotePrinterStatus(uuid);
+        }
+
+        public Task<Tuple<XElement, bool>> FindPrinter(XElement pt)
+        {
+            return _UCDEAppServiceInteroper.RequestFindPrinter(pt);
+        }
+
         public async Task<Dictionary<string,string>>IsOptimizationRequired(string uuid)
         {
             return await _UCDEAppServiceInteroper.IsOptimizationRequired(uuid);
