@@ -11,6 +11,7 @@ using IXVEVO.RALSATO.V4.Ext.Lib;
 using IXVEVO.RALSATO.V4.Ext.Lib.Interoper;
 using IXVEVO.RALSATO.V4.Ext.Lib.Model;
 using IXVEVO.RALSATO.V4.Ext.Lib.ViewModel;
+using IXVEVO.Tests.ExtLib;
 using Xunit;
 
 namespace IXVEVO.Tests.ExtUI
@@ -20,12 +21,12 @@ namespace IXVEVO.Tests.ExtUI
     /// ticket readers, remote and local printer status through the companion-app and device
     /// stand-ins, and what the view model shows.
     /// </summary>
-    [Collection("CompanionApp")]
+    [Collection("ExtLib")]
     public class PrintConfirmationTests
     {
         private const string Psf = "http://schemas.microsoft.com/windows/2003/08/printing/printschemaframework";
         private const string Ns0000 = "http://schemas.hp.com/ptpc/2006/1";
-        private static int _NextHost;
+        private static readonly UCDEInteroper _UCDEInteroper = ExtLibTestKit.NewUCDEInteroper();
 
         /// <summary>
         /// A ticket with a JobDestination option, UCDEProperties ("P:Name=Value") and
@@ -48,36 +49,26 @@ namespace IXVEVO.Tests.ExtUI
         }
 
         /// <summary>
-        /// PTModel as its constructor builds it, except that its UCDEInteroper is made without the
-        /// TelemetryInteroper, whose WMI query cannot run under Mono.
+        /// PTModel as its constructor builds it, with the UCDEInteroper the Ext.Lib tests make
+        /// (its own constructor's TelemetryInteroper queries WMI, which Mono lacks).
         /// </summary>
         private static PTModel Model(XElement pt, string uuid)
         {
-            var ucde = (UCDEInteroper)FormatterServices.GetUninitializedObject(typeof(UCDEInteroper));
-            Set(ucde, "_Log", Logger.GetGeneralLogger());
-            Set(ucde, "_UCDEAppServiceInteroper", Activator.CreateInstance(typeof(UCDEInteroper).Assembly.GetType("IXVEVO.RALSATO.V4.Ext.Lib.UCDEAppServiceInteroper"), true));
             var model = (PTModel)FormatterServices.GetUninitializedObject(typeof(PTModel));
-            Set(model, "_PTXml", pt);
-            Set(model, "_UUID", uuid);
-            Set(model, "_Log", Logger.GetGeneralLogger());
-            Set(model, "_UCDEInteroper", ucde);
+            foreach (var field in new[] { Tuple.Create("_PTXml", (object)pt), Tuple.Create("_UUID", (object)uuid), Tuple.Create("_Log", (object)Logger.GetGeneralLogger()) })
+            {
+                typeof(PTModel).GetField(field.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(model, field.Item2);
+            }
+            typeof(PTModel).GetField("_UCDEInteroper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(model, _UCDEInteroper);
             typeof(PTModel).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(model, null);
             return model;
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
         }
 
         private static StandInPrinter AddPrinter(string status, string ip, params string[] reasons)
         {
             var printer = new StandInPrinter { Name = "Test " + status, UUID = Guid.NewGuid().ToString(), IPAddress = ip, Status = status, StateReasons = reasons.ToList() };
-            lock (CompanionApp.Printers)
-            {
-                CompanionApp.IsInstalled = true;
-                CompanionApp.Printers.Add(printer);
-            }
+            CompanionApp.Reset();
+            CompanionApp.Printers.Add(printer);
             return printer;
         }
 
@@ -171,7 +162,7 @@ namespace IXVEVO.Tests.ExtUI
         [InlineData("Offline", new string[0], DeviceStatus.Offline, "DESC_ERROR_OFFLINE")]
         public void UIOLibInteroper_ReadsTheDeviceStatus(string status, string[] reasons, DeviceStatus expected, string message)
         {
-            string ip = "127.0.1." + System.Threading.Interlocked.Increment(ref _NextHost);
+            string ip = "127.0.1.1";
             AddPrinter(status, ip, reasons);
 
             Tuple<DeviceStatus, string> result = new UIOLibInteroper().GetStatus(ip);
