@@ -1,4 +1,5 @@
 using System.Xml;
+using IXVEVO.RALSATO.V4.PTPCConverterLib.Util;
 
 namespace IXVEVO.RALSATO.V4.Ext.Lib
 {
@@ -19,11 +20,11 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
         private PrintSchemaNamespaceManager() : base(new NameTable())
         {
-            AddNamespace("psf", "http://schemas.microsoft.com/windows/2003/08/printing/printschemaframework");
-            AddNamespace("psk", "http://schemas.microsoft.com/windows/2003/08/printing/printschemakeywords");
-            AddNamespace("ns0000", "http://schemas.hp.com/ptpc/2006/1");
-            AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
-            AddNamespace("xsd", "http://www.w3.org/2001/XMLSchema");
+            AddNamespace("psf", PrintSchemaNamespaces.Psf);
+            AddNamespace("psk", PrintSchemaNamespaces.Psk);
+            AddNamespace("ns0000", PrintSchemaNamespaces.Ns0000);
+            AddNamespace("xsi", PrintSchemaNamespaces.Xsi);
+            AddNamespace("xsd", PrintSchemaNamespaces.Xsd);
         }
 
         #endregion

@@ -1,10 +1,7 @@
-using System.Xml;
-
 namespace IXVEVO.RALSATO.V4.PTPCConverterLib.Util
 {
     /// <summary>
-    /// The XML namespaces of print tickets and capabilities, and a namespace manager that maps
-    /// their usual prefixes for XPath queries.
+    /// The XML namespaces of print tickets and capabilities.
     /// </summary>
     public static class PrintSchemaNamespaces
     {
@@ -14,22 +11,6 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib.Util
         public const string Ns0000 = "http://schemas.hp.com/ptpc/2006/1";
         public const string Xsi = "http://www.w3.org/2001/XMLSchema-instance";
         public const string Xsd = "http://www.w3.org/2001/XMLSchema";
-        #endregion
-
-        #region - Public method
-        /// <summary>
-        /// A new manager mapping psf, psk, ns0000, xsi and xsd.
-        /// </summary>
-        public static XmlNamespaceManager CreateNamespaceManager()
-        {
-            XmlNamespaceManager manager = new XmlNamespaceManager(new NameTable());
-            manager.AddNamespace("psf", Psf);
-            manager.AddNamespace("psk", Psk);
-            manager.AddNamespace("ns0000", Ns0000);
-            manager.AddNamespace("xsi", Xsi);
-            manager.AddNamespace("xsd", Xsd);
-            return manager;
-        }
         #endregion
     }
 }

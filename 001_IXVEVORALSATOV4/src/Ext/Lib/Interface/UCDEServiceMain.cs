@@ -1,6 +1,5 @@
 using System.Xml.Linq;
 using System.Xml.XPath;
-using IXVEVO.RALSATO.V4.PTPCConverterLib.Util;
 
 namespace IXVEVO.RALSATO.V4.Ext.Lib.Interface
 {
@@ -15,7 +14,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib.Interface
         /// </summary>
         public static string GetPrinterUUID(XElement pt)
         {
-            return pt?.XPathSelectElement("//psf:Property[@name='ns0000:UCDEProperties']/psf:Property[@name='ns0000:JobPrinterUUID']/psf:Value", PrintSchemaNamespaces.CreateNamespaceManager())?.Value;
+            return pt?.XPathSelectElement("//psf:Property[@name='ns0000:UCDEProperties']/psf:Property[@name='ns0000:JobPrinterUUID']/psf:Value", PrintSchemaNamespaceManager.Instance)?.Value;
         }
 
         /// <summary>
