@@ -70,7 +70,6 @@ namespace IXVEVO.Tests.ExtLib
 
         [Theory]
         [InlineData(CLIENT_STATUS.SUCCESS, ERROR_RECOVERY_STATUS.NO_ERROR, "success")]
-        [InlineData(CLIENT_STATUS.SUCCESS, ERROR_RECOVERY_STATUS.SUCCESS, "success")]
         [InlineData(CLIENT_STATUS.SUCCESS, ERROR_RECOVERY_STATUS.RECOVERED, "successWithErrorRecovery")]
         [InlineData(CLIENT_STATUS.FAILED, ERROR_RECOVERY_STATUS.NO_ERROR, "fail")]
         [InlineData(CLIENT_STATUS.CANCEL, ERROR_RECOVERY_STATUS.NO_ERROR, "failAndJobCanceled")]

@@ -548,11 +548,11 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
                     {
                         optionElement.SetAttributeValue("name", NameJobStorageSecureEncryptionMethod);
                     }
-                    optionElement.Add(new XElement(PSNS.Psf.Option));
+                    optionElement.Add(new XElement(PSNS.Psf.Option, new XAttribute("name", string.Empty)));
                     scoredFeatureElement.Add(optionElement);
-                    // From here on, the new Feature element stands in for the option element, so
-                    // the name below is set on it rather than on its inner Option.
-                    scoredEncryptionMethodOptionElement = optionElement;
+                    // From here on, the new inner Option is the option element, so the name and
+                    // the ScoredProperties below go on it.
+                    scoredEncryptionMethodOptionElement = optionElement.Element(PSNS.Psf.Option);
                 }
             }
             if (scoredEncryptionMethodOptionElement != null)
