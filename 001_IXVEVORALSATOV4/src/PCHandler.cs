@@ -80,8 +80,8 @@ namespace IXVEVO.RALSATO.V4
         {
             if (productInfoElement != null)
             {
-                string outDirection = productInfoElement?.Attribute("outDirection").Value;
-                string CIDPS = productInfoElement?.Attribute("CIDv3PaperSource").Value;
+                string outDirection = productInfoElement?.Attribute("outDirection")?.Value;
+                string CIDPS = productInfoElement?.Attribute("CIDv3PaperSource")?.Value;
 
                 if (!string.IsNullOrEmpty(outDirection)) _productInfo.outDirection = outDirection == "FACEUP" ? Output_Direction.FACEUP : Output_Direction.FACEDOWN;
                 if (!string.IsNullOrEmpty(CIDPS)) _productInfo.CIDv3PaperSource = CIDPS == "R"? CIDv3PaperSource.R : CIDv3PaperSource.B; // default is B - Bypass

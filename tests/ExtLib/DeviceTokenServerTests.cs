@@ -15,17 +15,19 @@ namespace IXVEVO.Tests.ExtLib
     [Collection("ExtLib")]
     public class DeviceTokenServerTests
     {
-        [Fact]
-        public void ExecuteDeviceTokenServer_PublishesPort_AndAnswersWithTheAppsToken()
+        [Theory]
+        [InlineData(Office)]
+        [InlineData("unknown")]   // the app gives no token: answered empty, not waited on forever
+        public void ExecuteDeviceTokenServer_PublishesPort_AndAnswersWithTheAppsToken(string printerUUID)
         {
             var ucde = NewUCDEInteroper();
             string eventName = "DeviceTokenReady_" + Guid.NewGuid().ToString("N");
             string published = null, sharedName = null;
             using (var ready = new EventWaitHandle(false, EventResetMode.ManualReset, eventName))
             {
-                var argument = new DeviceTokenServiceArgument(new XmlDocumentArgument("InPT", Ticket(Office), 0), new XmlDocumentArgument("OutResult", null, 0), eventName);
+                var argument = new DeviceTokenServiceArgument(new XmlDocumentArgument("InPT", Ticket(printerUUID), 0), new XmlDocumentArgument("OutResult", null, 0), eventName);
                 var server = new DeviceTokenServer(argument, ucde, (name, data) => { sharedName = name; published = data; return data.Length; });
-                var thread = new Thread(server.ExecuteDeviceTokenServer);
+                var thread = new Thread(server.ExecuteDeviceTokenServer) { IsBackground = true };
                 thread.Start();
 
                 Assert.True(ready.WaitOne(10000));
@@ -34,7 +36,7 @@ namespace IXVEVO.Tests.ExtLib
                 Assert.Equal("SUCCESS", result.Element("RETURN").Value);
 
                 string reply;
-                using (var client = new TcpClient("127.0.0.1", int.Parse(result.Element("TCP_PORT_NUMBER").Value)))
+                using (var client = new TcpClient("127.0.0.1", int.Parse(result.Element("TCP_PORT_NUMBER").Value)) { ReceiveTimeout = 20000 })
                 {
                     NetworkStream stream = client.GetStream();
                     byte[] request = Encoding.UTF8.GetBytes("{ \"getDeviceToken\" : null }");
@@ -45,8 +47,9 @@ namespace IXVEVO.Tests.ExtLib
                     stream.Write(close, 0, close.Length);
                 }
                 Assert.True(thread.Join(10000));
-                Assert.False(string.IsNullOrEmpty(CompanionApp.Printers[0].DeviceToken));
-                Assert.Equal("{\"getDeviceToken\":\"" + CompanionApp.Printers[0].DeviceToken + "\"}", reply);
+                string token = printerUUID == Office ? CompanionApp.Printers[0].DeviceToken : "";
+                Assert.Equal(printerUUID == Office, !string.IsNullOrEmpty(token));
+                Assert.Equal("{\"getDeviceToken\":\"" + token + "\"}", reply);
             }
         }
 

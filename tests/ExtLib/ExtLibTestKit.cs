@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Threading;
 using System.IO;
 using System.IO.Compression;
@@ -62,17 +61,14 @@ namespace IXVEVO.Tests.ExtLib
             return CompanionApp.GetPrinterUUID(XElement.Parse(ticket));
         }
 
-        private static readonly HostContext _Host = new HostContext();
-
         /// <summary>
-        /// Runs an async call on one long-lived thread with its own synchronization context, as
-        /// on the host's UI thread: CreateReceivingSession releases its mutex after awaits and
-        /// needs to be back on the thread that took it.
+        /// Runs an async call with each continuation on a new thread, as when the host's replies
+        /// arrive on other threads than the one that made the call.
         /// </summary>
-        public static T RunOnHostThread<T>(Func<Task<T>> call)
+        public static T RunOnNewThreads<T>(Func<Task<T>> call)
         {
             var done = new TaskCompletionSource<T>();
-            _Host.Post(async _ =>
+            new NewThreadContext(done.Task).Post(async _ =>
             {
                 try { done.SetResult(await call()); }
                 catch (Exception e) { done.SetException(e); }
@@ -80,26 +76,24 @@ namespace IXVEVO.Tests.ExtLib
             return done.Task.GetAwaiter().GetResult();
         }
 
-        private sealed class HostContext : SynchronizationContext
+        /// <summary>Each callback runs on a new thread that stays alive until the call is done.</summary>
+        private sealed class NewThreadContext : SynchronizationContext
         {
-            private readonly BlockingCollection<Tuple<SendOrPostCallback, object>> _Queue = new BlockingCollection<Tuple<SendOrPostCallback, object>>();
+            private readonly IAsyncResult _Done;
 
-            public HostContext()
+            public NewThreadContext(IAsyncResult done)
             {
-                var thread = new Thread(() =>
-                {
-                    SetSynchronizationContext(this);
-                    foreach (var work in _Queue.GetConsumingEnumerable())
-                    {
-                        work.Item1(work.Item2);
-                    }
-                }) { IsBackground = true };
-                thread.Start();
+                _Done = done;
             }
 
             public override void Post(SendOrPostCallback d, object state)
             {
-                _Queue.Add(Tuple.Create(d, state));
+                new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    d(state);
+                    _Done.AsyncWaitHandle.WaitOne();
+                }) { IsBackground = true }.Start();
             }
         }
 

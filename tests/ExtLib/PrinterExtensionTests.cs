@@ -71,6 +71,7 @@ namespace IXVEVO.Tests.ExtLib
             {
                 Assert.Null(unknown.GetCrdInfoFromDPB());
                 Assert.False(unknown.didUserOptIn());
+                Assert.Null(unknown.CreateUCDEService());
             }
         }
     }

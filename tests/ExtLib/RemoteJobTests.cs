@@ -42,7 +42,7 @@ namespace IXVEVO.Tests.ExtLib
             var ucde = NewUCDEInteroper();
             int port = ServeJob(Tuple.Create("ticket.xml", Ticket(Office).ToString()), Tuple.Create("data.prn", "PRINTDATA"));
 
-            string result = RunOnHostThread(() => ucde.CreateReceivingSession(Session(port)));
+            string result = RunOnNewThreads(() => ucde.CreateReceivingSession(Session(port)));
 
             Assert.Equal("[Success] CreateReceivingSession", result);
             Assert.Single(CompanionApp.PrintedJobs);
@@ -61,7 +61,7 @@ namespace IXVEVO.Tests.ExtLib
             var ucde = NewUCDEInteroper();
             CompanionApp.SaveCloudJob = true;
             int port = ServeJob(Tuple.Create("ticket.xml", Ticket(Office).ToString()));
-            Assert.Equal("[Success] CreateReceivingSession", RunOnHostThread(() => ucde.CreateReceivingSession(Session(port))));
+            Assert.Equal("[Success] CreateReceivingSession", RunOnNewThreads(() => ucde.CreateReceivingSession(Session(port))));
             string job = CompanionApp.PrintedJobs[0];
             Assert.True(File.Exists(Path.Combine(CompanionApp.PackageFolder, "LocalState", "PrintBox", job, job, "ticket.xml")));
         }
@@ -78,7 +78,7 @@ namespace IXVEVO.Tests.ExtLib
             string ticketName = fault == "escape" ? "../ticket.xml" : "ticket.xml";
             int port = fault == "noticket" ? ServeJob(Tuple.Create("data.prn", "PRINTDATA")) : ServeJob(Tuple.Create(ticketName, Ticket(Office).ToString()));
 
-            string result = RunOnHostThread(() => ucde.CreateReceivingSession(Session(port, fault == "norepository" ? "" : "Report.pdf")));
+            string result = RunOnNewThreads(() => ucde.CreateReceivingSession(Session(port, fault == "norepository" ? "" : "Report.pdf")));
 
             Assert.Equal(expected, result);
             Assert.Empty(CompanionApp.PrintedJobs);

@@ -108,6 +108,22 @@ namespace IXVEVO.Tests.PTPC
             Assert.Equal(ConverterInitializeStatus.PTInitialized, ptOnly.initialized);
             Assert.Null(ptOnly.ConvertToStandardPC());
             Assert.Null(ptOnly.ConvertToIntermediatePT(PT()));
+            PTPCConvertLib pcOnly = new PTPCConvertLib(null, PC());
+            pcOnly.Initialize();
+            Assert.Equal("psk:NorthAmericaLetter", Selected(pcOnly.ConvertToIntermediatePT(PT()), "PageMediaSize"));
+        }
+
+        [Fact]
+        public void StandardPT_DeviceCapsSubPropertyIsSetUnderItsParent()
+        {
+            XElement intPT = PT();
+            intPT.Add(XElement.Parse($"<p:Property xmlns:p='{Psf}' name='ns0000:CID'><p:Value>Other</p:Value></p:Property>"));
+            intPT.Add(XElement.Parse($"<p:Property xmlns:p='{Psf}' name='ns0000:UCDEProperties'><p:Property name='ns0000:CID'><p:Value>Old</p:Value></p:Property></p:Property>"));
+            PTPCConvertLib lib = new PTPCConvertLib(intPT, PC());
+            lib.Initialize();
+            XElement pt = lib.ConvertToStandardPT(PtpcJobTests.Json, null, null);
+            Assert.Equal("CID1", SubValue(pt, "UCDEProperties", "CID"));
+            Assert.Equal("Other", (string)pt.Elements(Psf + "Property").Single(e => (string)e.Attribute("name") == "ns0000:CID").Element(Psf + "Value"));
         }
     }
 }

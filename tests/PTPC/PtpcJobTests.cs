@@ -64,13 +64,16 @@ namespace IXVEVO.Tests.PTPC
         {
             PTPCConvertLib lib = Lib(rQueue, "ns0000:PageRotate=ns0000:AutoRotate");
             lib.ConvertToStandardPC(Json, null, false);
-            XElement ipt = lib.ConvertToIntermediatePT(lib.ConvertToStandardPT(Json, null, null));
+            XElement stdPT = lib.ConvertToStandardPT(Json, null, null);
+            stdPT.Add(new XElement(Psf + "ParameterInit", new XAttribute("name", "ns0000:JobExtPT"), new XElement(Psf + "Value", "old")));
+            XElement ipt = lib.ConvertToIntermediatePT(stdPT);
 
             Assert.Equal(new[] { "PageMediaSize", "PageInputBin" }, ipt.Elements(Psf + "Feature").Select(e => ((string)e.Attribute("name")).Split(':')[1]));
             Assert.Null(SubValue(ipt, "UCDEProperties", "CID"));   // device property set moved out
             string packed = ipt.Elements(Psf + "ParameterInit").Single(e => (string)e.Attribute("name") == "ns0000:JobExtPT").Value;
             XElement std = XElement.Parse(rQueue ? Encoding.UTF8.GetString(Convert.FromBase64String(packed)) : StringCompressor.DecompressString(packed));
             Assert.Equal("ns0000:AutoRotate", Selected(std, "PageRotate"));
+            Assert.DoesNotContain(std.Elements(Psf + "ParameterInit"), e => ((string)e.Attribute("name")).EndsWith("JobExtPT"));   // the old one is not packed in
 
             XElement again = lib.ConvertToStandardPT(Json, null, null);
             Assert.Equal("ns0000:AutoRotate", Selected(again, "PageRotate"));

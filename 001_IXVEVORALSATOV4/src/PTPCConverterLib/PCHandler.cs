@@ -77,12 +77,12 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                         var feature = this.PC.GetFeatureWithoutPrefix(item.ToString()) as PrintSchemaCapabilitiesFeature;
                         if(feature != null)
                         {
-                            var arrOption = enabledFeatureSets.GetValues(item.ToString());
+                            // A feature key added with a null value has no values and is read as a
+                            // single null entry. It enables every option of the feature instead of
+                            // a listed subset.
+                            var arrOption = enabledFeatureSets.GetValues(item.ToString()) ?? new string[] { null };
                             if (arrOption != null)
                             {
-                                // A feature key added with a null value has a single null entry.
-                                // It enables every option of the feature instead of a listed
-                                // subset.
                                 if(arrOption[0] == null)
                                 {
                                     foreach(var xx in (feature.GetOptions() as PrintSchemaOptionsCollection))
@@ -582,7 +582,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
 
         private void removeUserForms()
         {
-            var pageMediaSizeFeature = this.PC.GetFeatureByKeyName(FT_PageMediaSize) as PrintSchemaCapabilitiesFeature;
+            var pageMediaSizeFeature = this.PC?.GetFeatureByKeyName(FT_PageMediaSize) as PrintSchemaCapabilitiesFeature;
             if (pageMediaSizeFeature != null)
             {
                 // The names are copied with ToList first, so removing options does not change the

@@ -420,7 +420,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                         KeyValuePair<string, KeyValuePair<string, string>> actualValueProps = props.Value;
                         if(!string.IsNullOrEmpty(actualValueProps.Key))
                         {
-                            IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty actualValueProp = PT.GetProperty(actualValueProps.Key) as IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty;
+                            IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty actualValueProp = PT.GetSubProperty(featurePropName, actualValueProps.Key, null) as IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty;
                             string actualValuePropNamespaceUri = actualValueProps.Value.Key;
                             string actualValuePropValue = actualValueProps.Value.Value;
                             // A sub-property is written only when both its namespace and its value
@@ -1063,7 +1063,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                 }
                 else
                 {
-                    if (jobStorage.Name != OPT_JobStorageOff) // need to proof not job store
+                    if (selectedJobStorage.Name != OPT_JobStorageOff) // need to proof not job store
                     {
                         jobStorage.SetOption(OPT_JobStorageOff, IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaOption.CreateOption(OPT_JobStorageOff, vendorPrefix, vendorNamespace));
                     }

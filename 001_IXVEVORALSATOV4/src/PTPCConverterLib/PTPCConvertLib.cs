@@ -639,6 +639,9 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                         PHandle.HandlingByJsonCap2PC(false, false, true);
 
                     // Insert Extra PT Paramater
+                    // The previous JobExtPT is dropped before the ticket is packed, so an old
+                    // packed ticket is never nested inside the new one.
+                    stdPT.RemoveParameterInit("JobExtPT"); // remove job ext pt width msxps, due to *DoTicketConcatenation MSXPS not support
                     string JobExtPT = string.Empty;
                     // The R queue packs the full standard PT as plain Base64 of its UTF-8 bytes,
                     // and other queues use StringCompressor. ConvertToStandardPT unpacks it by the
@@ -652,9 +655,6 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                     {
                         JobExtPT = StringCompressor.CompressString(stdPT.XmlNode.OuterXml);
                     }
-                    // The previous JobExtPT is dropped before the new one is added, so an old
-                    // packed ticket is never nested inside the new one.
-                    stdPT.RemoveParameterInit("JobExtPT"); // remove job ext pt width msxps, due to *DoTicketConcatenation MSXPS not support
                     IPrintSchemaParameter param =
                       PrintSchemaParameter.CreateParameterInit("JobExtPT", "ns0000", "http://schemas.hp.com/ptpc/2006/1",
                                                                typeof(string), JobExtPT);
@@ -684,20 +684,20 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
             if (!string.IsNullOrEmpty(_JobJsonDeviceCaps))
                 strDevCapJsonUIData = _JobJsonDeviceCaps;
             else
-                strDevCapJsonUIData = (string)intermediatePTschema.GetParameterInit("JobJsonDeviceCaps")?.GetValue();
+                strDevCapJsonUIData = (string)intermediatePTschema?.GetParameterInit("JobJsonDeviceCaps")?.GetValue();
 
             string strDevicePropertyBagUIData = null;
             if (!string.IsNullOrEmpty (_DevicePropertyBagUIData))
                 strDevicePropertyBagUIData = _DevicePropertyBagUIData;
             else
-                strDevicePropertyBagUIData = (string)intermediatePTschema.GetParameterInit("JobDevicePropertyBag")?.GetValue();
+                strDevicePropertyBagUIData = (string)intermediatePTschema?.GetParameterInit("JobDevicePropertyBag")?.GetValue();
 
             // The product default is parsed from the ticket only once. A parse failure leaves it
             // null and is not retried until it is cleared or set again.
             if (_ProductDefaultTicket == null)
             {
                 string strJobProductDefault =
-                (string)intermediatePTschema.GetParameterInit("JobProductDefault")?.GetValue();
+                (string)intermediatePTschema?.GetParameterInit("JobProductDefault")?.GetValue();
                 if (!string.IsNullOrEmpty(strJobProductDefault))
                 {
                     try

@@ -21,6 +21,9 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
         private bool _KeepStatusMonitoring = false;
 
         private string _DeviceToken = string.Empty;
+
+        /// <summary>How long a token request waits for a token, in milliseconds.</summary>
+        private const int DeviceTokenWaitTimeout = 5000;
         #region - Constructor
 
         public DeviceTokenServer(DeviceTokenServiceArgument argument, UCDEInteroper ucdeInteroper, Func<string, string, long> aggregationModelSetString)
@@ -41,19 +44,22 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
             StartMonitoringDeviceToken();
 
+            TcpListener server = null;
+            TcpClient client = null;
+            NetworkStream stream = null;
             try
             {
                 var localIP = IPAddress.Parse("127.0.0.1");
-                TcpListener server = new TcpListener(localIP, 0);
+                server = new TcpListener(localIP, 0);
 
                 server.Start();
                 SaveTCPPortNumber((ushort)((IPEndPoint)server.LocalEndpoint).Port);
                 _Log.D("[DeviceTokenServer:ExecuteDeviceTokenServer] Server waiting for client with port number : {0}", ((IPEndPoint)server.LocalEndpoint).Port);
 
-                TcpClient client = server.AcceptTcpClient();
+                client = server.AcceptTcpClient();
                 _Log.D("[DeviceTokenServer:ExecuteDeviceTokenServer] Client connected.");
 
-                NetworkStream stream = client.GetStream();
+                stream = client.GetStream();
 
                 while (true)
                 {
@@ -67,7 +73,9 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
                         if (clientMessage == @"{""getDeviceToken"":null}")
                         {
-                            while (string.IsNullOrWhiteSpace(_DeviceToken))
+                            // Answers with an empty token when none comes within the wait.
+                            DateTime tokenDeadline = DateTime.Now.AddMilliseconds(DeviceTokenWaitTimeout);
+                            while (string.IsNullOrWhiteSpace(_DeviceToken) && DateTime.Now < tokenDeadline)
                             {
                                 Thread.Sleep(1);
                             }
@@ -89,14 +97,16 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                         break;
                     }
                 }
-
-                stream.Close();
-                client.Close();
-                server.Stop();
             }
-            catch (SocketException ex)
+            catch (Exception ex)
             {
                 _Log.E(ex);
+            }
+            finally
+            {
+                stream?.Close();
+                client?.Close();
+                server?.Stop();
             }
 
             StopMonitoringDeviceToken();
@@ -114,7 +124,9 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 {
                     try
                     {
-                        _DeviceToken = await GetDeviceToken();
+                        string token = await GetDeviceToken();
+                        // A failed fetch keeps the token of an earlier one.
+                        _DeviceToken = string.IsNullOrWhiteSpace(token) ? _DeviceToken : token;
                     }
                     catch (Exception e)
                     {

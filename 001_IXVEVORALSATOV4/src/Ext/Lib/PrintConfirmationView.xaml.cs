@@ -198,11 +198,11 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     var isAlwaysPrinting = (this.DataContext as PrintConfirmationViewModel)?.IsAlwaysDisplayChecked ?? PTModel.ParseAskDestConfirmAlways(pt);
                     UpdateAlwaysPrintingUPBValue(isAlwaysPrinting);
                     PTModel.SetAskDestConfirmAlways(pt, isAlwaysPrinting);
-                    _CurrentDevicePT = pt;
                     var attr_CDP_PrinterUUID = pt.XPathSelectElement(@"//psf:Property[@name='ns0000:UCDEProperties']/psf:Property[@name='ns0000:JobPrinterUUID']/psf:Value", PrintSchemaNamespaceManager.Instance);
-                    // Throws when the new print ticket has no JobPrinterUUID value; the catch
-                    // below only logs it.
+                    // Throws when the new print ticket has no JobPrinterUUID value, before the
+                    // current ticket is replaced; the catch below only logs it.
                     _UUID = attr_CDP_PrinterUUID.Value;
+                    _CurrentDevicePT = pt;
                     _IsDestinationChanged = true;
                     _DestinationResult = destinationDeviceInfoArgument;
                     var viewModel = this.DataContext as PrintConfirmationViewModel;
@@ -395,10 +395,11 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                             pikcupUpdated = true;
                         }
                     }
-                    catch
+                    catch (Exception e)
                     {
                         // On failure the job goes on with the print ticket as it was before the
                         // pickup change.
+                        _Log.E("[PrintConfirmationView] SetPrivatePickup failed", e);
                         updatedPT = _CurrentDevicePT;
                     }
                 }

@@ -94,7 +94,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
         {
             IUCDEService ucdeService = null;
 
-            if (WaitForEventReadyOrCancel(_readyToEnumEventWaitHandle))
+            if (WaitForEventReadyOrCancel(_readyToEnumEventWaitHandle) && printerExtensionContext != null)
             {
                 propertyBagInteroper = propertyBagInteroper ?? new PropertyBagInteroper(printerExtensionContext.RealContext.UserProperties, printerExtensionContext.RealContext.DriverProperties, null);
 
@@ -304,6 +304,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 		#region - public Interface
 		public void Dispose()
         {
+            manager.OnPrinterQueuesEnumerated -= OnPrinterEnumEvent;
             _readyToEnumEventWaitHandle.Dispose();
         }
         #endregion

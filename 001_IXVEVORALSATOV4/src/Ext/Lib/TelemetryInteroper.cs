@@ -445,13 +445,16 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
                         // getErrorStateMessage can return an empty dictionary, for example for a
                         // stopped printer with no matching flag or for an unlisted cloud code.
-                        // ElementAt(0) then throws.
+                        // Such an error is left out of the event.
                         var devErrorPair = getErrorStateMessage(printJobResult.deliveryType, responseCodeInt, deviceStateInt, statusCodeInt);
-                        deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorIndex, 0);
-                        deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorCode, devErrorPair.ElementAt(0).Key);
-                        deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorType, devErrorPair.ElementAt(0).Value);
+                        if (devErrorPair.Count > 0)
+                        {
+                            deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorIndex, 0);
+                            deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorCode, devErrorPair.ElementAt(0).Key);
+                            deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorType, devErrorPair.ElementAt(0).Value);
 
-                        tf.AppendArray((int)TelemetryConstants.EventProperty.DeviceErrors, deviceErrorDic);
+                            tf.AppendArray((int)TelemetryConstants.EventProperty.DeviceErrors, deviceErrorDic);
+                        }
                     }
                     else if (printJobResult.numOfErrors > 1)
                     {
@@ -481,6 +484,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                             statusCodeInt = !string.IsNullOrEmpty(statusCodeAry[i]) ? Int32.Parse(statusCodeAry[i]) : 0;
 
                             var devErrorPair = getErrorStateMessage(printJobResult.deliveryType, responseCodeInt, deviceStateInt, statusCodeInt);
+                            if (devErrorPair.Count == 0) continue;
 
                             deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorIndex, i - deviceErrorIndex);
                             deviceErrorDic.Add((int)TelemetryConstants.EventProperty.DeviceErrorCode, devErrorPair.ElementAt(0).Key);
@@ -524,9 +528,9 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 // carry the unfiltered JSON.
                 string TelemetryDataJsonFiltered = TelemetryDataJson;                
 
-                // Unlike the other path, this copy depends only on the registry flag. UcdeAppPath
-                // is read from the ticket and may be empty.
-                if (ReadShowLogRegistry())
+                // As on the other path, copies are written only when the registry flag is on and
+                // the ticket has a repository path.
+                if (ReadShowLogRegistry() && !string.IsNullOrEmpty(UcdeAppPath))
                 {
                     _Log.I("[TelemetryInteroper] showlog = true");
 
@@ -890,7 +894,11 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 // _DriverName before InitOriginator and GetDriverVersion.
                 string registryKey = @"SYSTEM\CurrentControlSet\Control\Print\Environments\" + keyArchitecture + @"\Drivers\Version-4\" + _DriverName;
 
-                string versionStr = Registry.LocalMachine.OpenSubKey(registryKey).GetValue("DriverVersion").ToString();
+                string versionStr;
+                using (RegistryKey driverKey = Registry.LocalMachine.OpenSubKey(registryKey))
+                {
+                    versionStr = driverKey.GetValue("DriverVersion").ToString();
+                }
 
                 driverVersionStr = string.IsNullOrEmpty(versionStr) ? "1.0.0.1" : versionStr;
             }
@@ -906,13 +914,16 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             string uuidStr = string.Empty;
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_ComputerSystemProduct");
-                foreach (ManagementObject queryObj in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_ComputerSystemProduct"))
+                using (ManagementObjectCollection queryResults = searcher.Get())
                 {
-                    // When several rows come back, the last one wins. A null UUID throws
-                    // NullReferenceException, which the ManagementException handler does not
-                    // catch.
-                    uuidStr = queryObj["UUID"].ToString();
+                    foreach (ManagementObject queryObj in queryResults)
+                    {
+                        // When several rows come back, the last one wins. A null UUID throws
+                        // NullReferenceException, which the ManagementException handler does not
+                        // catch.
+                        uuidStr = queryObj["UUID"].ToString();
+                    }
                 }
             }
             catch (ManagementException e)
@@ -927,26 +938,30 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
         {
             // The counter is kept per user and per driver name under HKCU. The key is created on
             // first use.
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("IXVEVO", true).CreateSubKey(DriverName, true);
-            object numStr = rk.GetValue("SequenceNumber");
-            if (numStr == null)
+            using (RegistryKey softwareKey = Registry.CurrentUser.OpenSubKey("Software", true))
+            using (RegistryKey vendorKey = softwareKey.CreateSubKey("IXVEVO", true))
+            using (RegistryKey rk = vendorKey.CreateSubKey(DriverName, true))
             {
-                numStr = 0;
+                object numStr = rk.GetValue("SequenceNumber");
+                if (numStr == null)
+                {
+                    numStr = 0;
+                }
+                int num;
+                if (Int32.TryParse(numStr.ToString(), out num))
+                {
+                    rk.SetValue("SequenceNumber", (num + 1), RegistryValueKind.DWord);
+                }
+                else
+                {
+                    Console.WriteLine("Failed to parse SequenceNumber value(from registry).");
+                }
+                rk.Close();
+                // Returns the value read before the increment. The first call returns 0 and stores 1.
+                // If the stored value cannot be parsed, num is 0 and nothing is written, so every
+                // later call also returns 0.
+                return num;
             }
-            int num;
-            if (Int32.TryParse(numStr.ToString(), out num))
-            {
-                rk.SetValue("SequenceNumber", (num + 1), RegistryValueKind.DWord);
-            }
-            else
-            {
-                Console.WriteLine("Failed to parse SequenceNumber value(from registry).");
-            }
-            rk.Close();
-            // Returns the value read before the increment. The first call returns 0 and stores 1.
-            // If the stored value cannot be parsed, num is 0 and nothing is written, so every
-            // later call also returns 0.
-            return num;
         }
         
         public static bool ReadShowLogRegistry()

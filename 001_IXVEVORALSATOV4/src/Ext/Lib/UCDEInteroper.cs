@@ -216,6 +216,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             string printBoxFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "Packages", UCDEConstants.HPSmartPackageFamillyName); 
             bool saveTelemetryData = false;
             Mutex telemetryWaitMutex = null;
+            Task telemetryWaitMutexOwner = null;
+            ManualResetEventSlim telemetryResultWritten = new ManualResetEventSlim();
             // Combining the job ID and port lets the mutex name and result file tell concurrent
             // sessions apart, e.g. job "A1" on port 9100 gives
             // "RemotePrintingResult_A1_9100.json".
@@ -225,9 +227,18 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             {
                 saveTelemetryData = true;
                 // The named mutex, taken once by WaitOne, lets another process wait until this
-                // session's result file is written.
+                // session's result file is written. A mutex must be released by the thread that
+                // took it, and the awaits below may resume on other threads, so one owner thread
+                // takes it and releases it once the result is written.
                 telemetryWaitMutex = new System.Threading.Mutex(false, resultFileName);
-                telemetryWaitMutex.WaitOne();
+                ManualResetEventSlim telemetryWaitMutexTaken = new ManualResetEventSlim();
+                telemetryWaitMutexOwner = Task.Factory.StartNew(() =>
+                {
+                    try { telemetryWaitMutex.WaitOne(); } finally { telemetryWaitMutexTaken.Set(); }
+                    telemetryResultWritten.Wait();
+                    telemetryWaitMutex.ReleaseMutex();
+                }, TaskCreationOptions.LongRunning);
+                telemetryWaitMutexTaken.Wait();
                 _Log.I("[CreateReceivingSession] TelemetryWaitMutex created, and do work..");
             }
 
@@ -407,11 +418,12 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             }
             finally
             {
-                // The release is in finally so a waiting process is not left blocked. ReleaseMutex
-                // must run on the thread that owns the mutex.
+                // The release is in finally so a waiting process is not left blocked. The owner
+                // thread releases the mutex once told that the result is written.
                 if (telemetryWaitMutex != null)
                 {
-                    telemetryWaitMutex.ReleaseMutex();
+                    telemetryResultWritten.Set();
+                    telemetryWaitMutexOwner.Wait();
                     telemetryWaitMutex.Dispose();
                     _Log.I("[CreateReceivingSession] telemetryWaitMutex has been released.");
                 }

@@ -23,9 +23,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib.Interoper
 
         public DestinationDeviceInfoArgument(string deviceinfo, bool dialogResult, bool isSaveCurrentValue, string pT, bool isUpdated)
         {
-            // This logs the PT field, which has not been assigned yet at this point, not the pT
-            // argument.
-            _Log.D("DestinationDeviceInfoArgument() {0} {1} {2} {3}", deviceinfo, dialogResult, isSaveCurrentValue, PT);
+            _Log.D("DestinationDeviceInfoArgument() {0} {1} {2} {3}", deviceinfo, dialogResult, isSaveCurrentValue, pT);
             this.Deviceinfo = deviceinfo ?? throw new ArgumentNullException(nameof(deviceinfo));
             this.DialogResult = dialogResult;
             this.IsSaveCurrentValue = isSaveCurrentValue;
