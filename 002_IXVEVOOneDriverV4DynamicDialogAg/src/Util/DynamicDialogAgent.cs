@@ -178,10 +178,14 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.Model
                 string queueName = Instance.InJobData.XmlDocument.XPathSelectElement("//PRINTER_QUEUE").Value;
                 if (!string.IsNullOrEmpty(queueName))
                 {
-                    var localprintserver = new LocalPrintServer();
-                    var inpcStr = new StreamReader(localprintserver.GetPrintQueue(queueName).GetPrintCapabilitiesAsXml()).ReadToEnd();
-                    _InPC = CreateSelfDialogArgument(inpcStr, DialogArgumentType.InCapability);
-                    StringDictionary.Instance.SetPrinterCapability(this._InPC.XmlDocument);
+                    using (var localprintserver = new LocalPrintServer())
+                    using (var printQueue = localprintserver.GetPrintQueue(queueName))
+                    using (var inpcReader = new StreamReader(printQueue.GetPrintCapabilitiesAsXml()))
+                    {
+                        var inpcStr = inpcReader.ReadToEnd();
+                        _InPC = CreateSelfDialogArgument(inpcStr, DialogArgumentType.InCapability);
+                        StringDictionary.Instance.SetPrinterCapability(this._InPC.XmlDocument);
+                    }
                 }
             }
             catch (System.Exception ex)
@@ -235,8 +239,9 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.Model
                     result = mmfHelper.ReadString();
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                System.Console.WriteLine(ex);
             }
 
             return result;

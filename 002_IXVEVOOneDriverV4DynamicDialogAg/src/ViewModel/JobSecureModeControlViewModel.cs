@@ -492,7 +492,7 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
             {
                 Console.WriteLine("Data was not encrypted. An error occurred.");
                 Console.WriteLine(e.ToString());
-                return null;
+                return new byte[0];
             }
         }
 
@@ -627,8 +627,9 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
             {
                 // The attribute name is copied from the first attribute of the input ticket's
                 // first ParameterInit Value element, so new values use the same attribute name as
-                // the input ticket. If the input ticket has no such element, this is null.
-                XName valueAttributeName = AggregationModel.Instance.InPT.XmlDocument.Element(PSNS.Psf.ParameterInit)?.Element(PSNS.Psf.Value)?.FirstAttribute.Name;
+                // the input ticket. If the input ticket has no such element, xsi:type is used.
+                XName valueAttributeName = AggregationModel.Instance.InPT.XmlDocument.Element(PSNS.Psf.ParameterInit)?.Element(PSNS.Psf.Value)?.FirstAttribute?.Name
+                    ?? XName.Get("type", "http://www.w3.org/2001/XMLSchema-instance");
 
                 paramInitializer = new XElement(PSNS.Psf.ParameterInit);
                 paramInitializer.SetAttributeValue("name", parameterInitName);

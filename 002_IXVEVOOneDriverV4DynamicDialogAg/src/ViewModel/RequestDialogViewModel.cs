@@ -146,7 +146,8 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
 
         public void Confirm()
         {
-            if (this.JobAccountControlVM.IsValueChanged || this.JobSecureModeControlVM.IsJobSecureModeVisible)
+            if (this.JobAccountControlVM.IsValueChanged || this.JobSecureModeControlVM.IsJobSecureModeVisible ||
+                (this.PrivateSecureEncryptOption != null && this.PrivateSecureEncryptOption.Attribute("name").Value == "ns0000:PrivateSecureEncryptJob"))
             {
                 this.SaveResult(ResultType.UPDATED, this.SaveOutTicket());
             }
@@ -180,8 +181,10 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
                     this.JobSecureModeControlVM.IsJobSecureModeVisible = true;
                     this.ShouldShowDialog = true;
                 }
-                else
+                else if (!this.JobAccountControlVM.IsVisible)
                 {
+                    // With a saved password the dialog is skipped, unless the access code is
+                    // still to be asked for.
                     this.ShouldShowDialog = false;
                     this.SaveResult(ResultType.UPDATED, this.SaveOutTicket());
                 }
@@ -204,7 +207,7 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
             if (this.PrivateSecureEncryptOption != null &&
             this.PrivateSecureEncryptOption.Attribute("name").Value == "ns0000:PrivateSecureEncryptJob" && this.JobSecureModeControlVM != null)
             {
-                if (!this.ShouldShowDialog)
+                if (!this.JobSecureModeControlVM.IsJobSecureModeVisible)
                 {
                     validJobSecureModeControl = true;
                 }
