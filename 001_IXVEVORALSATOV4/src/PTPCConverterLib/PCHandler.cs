@@ -85,9 +85,9 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                             {
                                 if(arrOption[0] == null)
                                 {
-                                    foreach(var xx in (feature.GetOptions() as PrintSchemaOptionsCollection))
+                                    foreach(var option in (feature.GetOptions() as PrintSchemaOptionsCollection))
                                     {
-                                        (xx as PrintSchemaOption).Constrained = PrintSchemaConstrainedSetting.None;           
+                                        (option as PrintSchemaOption).Constrained = PrintSchemaConstrainedSetting.None;           
                                     }
                                 }
                                 else
@@ -149,12 +149,12 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                 var option = feature.GetOptionWithoutPrefix(optionName) as PrintSchemaOption;
                                 if (option != null)
                                 {
-                                    var mix = item.Value;
-                                    var propertyName = mix.Value.Key;
-                                    var propertyValue = mix.Value.Value;
+                                    var propertyDefinition = item.Value;
+                                    var propertyValueType = propertyDefinition.Value.Key;
+                                    var propertyValue = propertyDefinition.Value.Value;
                                     string propertyNameOnly = null;
                                     string propertyNSPrefix = null;
-                                    var propertyTokens = mix.Key.Split(':');
+                                    var propertyTokens = propertyDefinition.Key.Split(':');
                                     if (propertyTokens.Length > 1)
                                     {
                                         propertyNSPrefix = propertyTokens[0];
@@ -171,12 +171,12 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                     if (!string.IsNullOrEmpty(propertyNSPrefix) && propertyNSPrefix == pskPrefix)
                                     {
                                         property = IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty.CreateProperty(propertyNameOnly, 
-                                            pskPrefix, pskNamespace, propertyName, propertyValue);
+                                            pskPrefix, pskNamespace, propertyValueType, propertyValue);
                                     }
                                     else
                                     {
                                         property = IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty.CreateProperty(propertyNameOnly, 
-                                            vendorPrefix, vendorNamespace, propertyName, propertyValue);
+                                            vendorPrefix, vendorNamespace, propertyValueType, propertyValue);
                                     }
                                     option.AddProperty(propertyNameOnly, property);
                                 }
@@ -218,7 +218,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                 {
                     continue;
                 }
-                ((XmlElement)(object)this.PC.XmlNode).SetAttribute(string.Concat("xmlns:", ns), namespaces[ns]);
+                ((XmlElement)this.PC.XmlNode).SetAttribute(string.Concat("xmlns:", ns), namespaces[ns]);
                 PC.NamespaceManager.AddNamespace(ns, namespaces[ns]);
             }
         }

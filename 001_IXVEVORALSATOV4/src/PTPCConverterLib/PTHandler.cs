@@ -387,11 +387,11 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                     // compatibility at RM2.7.3.1865
                     IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty featureProp = PT.GetProperty(props.Key) as IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty;
                     string featurePropName = null;
-                    string featurePropNameSpaceUri = null;
+                    string featurePropPrefix = null;
                     string[] szFeatureProps = props.Key.Split(new char[] { ':' });
                     if (szFeatureProps.Length > 1)
                     {
-                        featurePropNameSpaceUri = szFeatureProps[0];
+                        featurePropPrefix = szFeatureProps[0];
                         featurePropName = szFeatureProps[1];
                     }
                     else
@@ -404,7 +404,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                     if(featureProp == null)
                     {
 
-                        if (!string.IsNullOrEmpty(featurePropNameSpaceUri) && featurePropNameSpaceUri == pskPrefix)
+                        if (!string.IsNullOrEmpty(featurePropPrefix) && featurePropPrefix == pskPrefix)
                         {
                             featureProp = IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty.CreateProperty(featurePropName, pskPrefix, pskNamespace, typeof(string), null);
                         }
@@ -415,7 +415,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                         PT.AddProperty(featurePropName, featureProp);
                     }
 
-                    if (featureProp != null && featureProp!=null)
+                    if (featureProp != null)
                     {
                         KeyValuePair<string, KeyValuePair<string, string>> actualValueProps = props.Value;
                         if(!string.IsNullOrEmpty(actualValueProps.Key))
@@ -432,11 +432,11 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                 {
                                     // compatibility at RM2.7.3.1865
                                     string subPropName = null;
-                                    string subPropNameUri = null;
+                                    string subPropPrefix = null;
                                     string[] szSubProps = actualValueProps.Key.Split(new char[] { ':' });
                                     if (szSubProps.Length > 1)
                                     {
-                                        subPropNameUri = szSubProps[0];
+                                        subPropPrefix = szSubProps[0];
                                         subPropName = szSubProps[1];
                                     }
                                     else
@@ -444,7 +444,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                         subPropName = szSubProps[0];
                                     }
 
-                                    if (!string.IsNullOrEmpty(subPropNameUri) && subPropNameUri == pskPrefix)
+                                    if (!string.IsNullOrEmpty(subPropPrefix) && subPropPrefix == pskPrefix)
                                     {
                                         actualValueProp = IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaProperty.CreateProperty(subPropName, pskPrefix, pskNamespace, actualValuePropNamespaceUri, actualValuePropValue);
                                     }
@@ -480,9 +480,9 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                 foreach (var set in _autoAdjustmentSets)
                 {
                     // Handle The Conditions
-                    var student = set.Key;
-                    string szFT = student.Key;
-                    string szOption = student.Value;
+                    var condition = set.Key;
+                    string szFT = condition.Key;
+                    string szOption = condition.Value;
                     if (PT.GetFeatureByKeyName(szFT)?.SelectedOption?.Name == szOption)
                     {
                         // Handle The Accordingly Attached Actions
@@ -572,8 +572,8 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
         private void setJobDeviceLanguage()
         {
             string jobDeviceLanguageOption = null;
-            IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature jobBlackSuppressionLocation = PT.GetFeatureWithoutPrefix(FT_JobDeviceLanguage) as IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature;
-            if (jobBlackSuppressionLocation != null)
+            IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature jobDeviceLanguage = PT.GetFeatureWithoutPrefix(FT_JobDeviceLanguage) as IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.PrintSchemaTicketFeature;
+            if (jobDeviceLanguage != null)
             {
                 // PCL3GUIBERT and any unlisted PDL are sent as PCL6. Every other type maps to the
                 // option of the same name, so the option names must match the PDL_type enum names.
@@ -602,7 +602,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                         jobDeviceLanguageOption = PDL_type.PCL6.ToString();
                         break;
                 }
-                jobBlackSuppressionLocation.SetOption(jobDeviceLanguageOption);
+                jobDeviceLanguage.SetOption(jobDeviceLanguageOption);
             }
         }
 
@@ -877,8 +877,8 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
             if(PT != null)
             {
                 // empty the subproperty
-                IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.Interfaces.IPrintSchemaProperty tempParent =  PT.GetProperty(PROP_PrinterAttributes, vendorNamespace);
-                if(tempParent != null)
+                IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.Interfaces.IPrintSchemaProperty existingPrinterAttributes =  PT.GetProperty(PROP_PrinterAttributes, vendorNamespace);
+                if(existingPrinterAttributes != null)
                 {
                     PT.RemoveProperty(PROP_PrinterAttributes);
                 }
@@ -1077,21 +1077,21 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
         /// </summary>
         private bool isSelectedOptionInPT(IXVEVO.OneDriver.V4.UCDE.ModelsPrinting.Interfaces.IPrintSchemaFeature feature, string selectedOptinName)
         {
-            bool isIt = false;
+            bool isSelected = false;
             if (feature != null)
             {
                 try
                 {
                     if (feature.SelectedOption?.Name == selectedOptinName)
                     {
-                        isIt = true;
+                        isSelected = true;
                     }
                 }
                 catch(Exception)
                 {
                 }
             }
-            return isIt;
+            return isSelected;
         }
 
         #endregion

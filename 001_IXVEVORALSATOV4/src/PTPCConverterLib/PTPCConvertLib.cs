@@ -408,7 +408,7 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
         {
 
             XElement jobExtraPTele = null;
-            PrintSchemaTicket jobExtraPTcheme = null;
+            PrintSchemaTicket stdPTschema = null;
             bool bNeedPTPC = false;
 
             if (initialized == ConverterInitializeStatus.NotInitialized)
@@ -498,29 +498,29 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
             // The intermediate ticket's own selections win, because NonReplace merging only adds
             // what is missing. JobExtPT is then removed so the packed data does not leak into the
             // standard PT.
-            jobExtraPTcheme = intermediatePTschema.Clone() as PrintSchemaTicket;
-            jobExtraPTcheme.InitializeWithPC(stdPCschema);
-            jobExtraPTcheme.MergeFrom(JobExtraPTScheme, TickeReplaceMode.NonReplace); // generate standard standard PT ticket
-            jobExtraPTcheme.RemoveParameterInit("JobExtPT");
+            stdPTschema = intermediatePTschema.Clone() as PrintSchemaTicket;
+            stdPTschema.InitializeWithPC(stdPCschema);
+            stdPTschema.MergeFrom(JobExtraPTScheme, TickeReplaceMode.NonReplace); // generate standard standard PT ticket
+            stdPTschema.RemoveParameterInit("JobExtPT");
 
             //add Device capaiblility to PC here for JobJson 2 PC mapping
             if (_ShouldApplyJSONCap2PC)
             {
-                PTHandler PHandle = new PTHandler(jobExtraPTcheme, stdPCschema, _productCaps, _UserDefinedPDL, _JobJsonDeviceCaps, _IsRQueue);
+                PTHandler PHandle = new PTHandler(stdPTschema, stdPCschema, _productCaps, _UserDefinedPDL, _JobJsonDeviceCaps, _IsRQueue);
                 PHandle.InitializeHandlingSet(autoAdjustmentSets, defaultSets, propertySets);
                 PHandle.HandlingByJsonCap2PC(bSetDefault, bAutoAdjustDictsReady, true);
                 PHandle.HandlingInStdPT();
                 if (bNeedPTPC)
                 {
                     PHandle.HandlingInFilterContext(); // For Fixing Bug@119280
-                    PCHandler CHandle = new PCHandler(jobExtraPTcheme, stdPCschema);
+                    PCHandler CHandle = new PCHandler(stdPTschema, stdPCschema);
                     CHandle.HandlingInFilterContext();
                 }
             }
 
-            jobExtraPTcheme.ValidatePrintTicket();
+            stdPTschema.ValidatePrintTicket();
 
-            return XElement.Load(GetXmlStream(jobExtraPTcheme)); // return standard PT here
+            return XElement.Load(GetXmlStream(stdPTschema)); // return standard PT here
         }
 
         public XElement ConvertToStandardPT(string strJsonDevCaps, XElement currentStandardPC)
@@ -1153,15 +1153,15 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                     {
                                         var optPropPair = optPropSet.Value;
                                         var prop = optPropPair.Value;
-                                        string propValue = prop.Key;
-                                        string propValueType = prop.Value;
+                                        string propValueType = prop.Key;
+                                        string propValue = prop.Value;
 
                                         string propNames = null;
-                                        string parentPropName = null;
+                                        string propPrefix = null;
                                         string[] names = optPropPair.Key.Split(':');
                                         if (names.Length > 1)
                                         {
-                                            parentPropName = names[0];
+                                            propPrefix = names[0];
                                             propNames = names[1];
                                         }
                                         else
@@ -1172,13 +1172,13 @@ namespace IXVEVO.RALSATO.V4.PTPCConverterLib
                                         // A "psk:" prefix puts the property in the print schema
                                         // keywords namespace. Any other prefix, or none at all,
                                         // uses the custom ns0000 namespace.
-                                        if ((!string.IsNullOrEmpty(parentPropName)) && (parentPropName == "psk"))
+                                        if ((!string.IsNullOrEmpty(propPrefix)) && (propPrefix == "psk"))
                                         {
-                                            consProp = PrintSchemaProperty.CreateProperty(propNames, "psk", "http://schemas.microsoft.com/windows/2003/08/printing/printschemakeywords", propValue, propValueType);
+                                            consProp = PrintSchemaProperty.CreateProperty(propNames, "psk", "http://schemas.microsoft.com/windows/2003/08/printing/printschemakeywords", propValueType, propValue);
                                         }
                                         else
                                         {
-                                            consProp = PrintSchemaProperty.CreateProperty(propNames, "ns0000", "http://schemas.hp.com/ptpc/2006/1", propValue, propValueType);
+                                            consProp = PrintSchemaProperty.CreateProperty(propNames, "ns0000", "http://schemas.hp.com/ptpc/2006/1", propValueType, propValue);
                                         }
 
                                         optionObj.AddProperty(propNames, consProp);
