@@ -17,7 +17,7 @@ using Microsoft.Win32;
 using System.Management;
 using Hp.CdmTelemetry;
 using Newtonsoft.Json.Linq;
-using Json_Nova = Newtonsoft.Json;
+using Newtonsoft.Json;
 
 namespace IXVEVO.RALSATO.V4.Ext.Lib
 {
@@ -124,14 +124,14 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 {
                     if (ProcessTelemetryForPOG(ptXML, env, json, jsonPrintResult))
                     {
-                        resultMsg = resultMsg = "[Success] DoTelemetric";
+                        resultMsg = "[Success] DoTelemetric";
                     }
                 }
                 else
                 {
                     if (ProcessTelemetryForRALSATO(ptXML, env, json))
                     {
-                        resultMsg = resultMsg = "[Success] DoTelemetric";
+                        resultMsg = "[Success] DoTelemetric";
                     }
                 }
             }
@@ -152,21 +152,21 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             // Stays Prod when the ticket has no stack type. That default is what makes the
             // appStackType check in the condition below always pass.
             string appStackType = DOCUMENT_APP_STACK_TYPE_PROD;
-            string outValue2;
-            GetOptionNameAttribute(pt, JOB_TELEMETRY_USER_OPTION, out outValue2);
-            string outValueType, appDeployedID;
-            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_ID, out outValueType, out appDeployedID);
-            string outValueType2, appDeployedUUID;
-            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_UUID, out outValueType2, out appDeployedUUID);
-            string outValueType3, outValue;
-            GetParameterInitValue(pt, DOCUMENT_APP_STACK_TYPE, out outValueType3, out outValue);
-            if (!String.IsNullOrEmpty(outValue))
+            string telemetryUserOption;
+            GetOptionNameAttribute(pt, JOB_TELEMETRY_USER_OPTION, out telemetryUserOption);
+            string appDeployedIDValueType, appDeployedID;
+            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_ID, out appDeployedIDValueType, out appDeployedID);
+            string appDeployedUUIDValueType, appDeployedUUID;
+            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_UUID, out appDeployedUUIDValueType, out appDeployedUUID);
+            string appStackTypeValueType, ticketAppStackType;
+            GetParameterInitValue(pt, DOCUMENT_APP_STACK_TYPE, out appStackTypeValueType, out ticketAppStackType);
+            if (!String.IsNullOrEmpty(ticketAppStackType))
             {
-                appStackType = outValue;
+                appStackType = ticketAppStackType;
             }
             // The user option must be exactly OptIn. Any other option, or a missing deployment id
             // or UUID, skips the upload.
-            if (!String.IsNullOrEmpty(outValue2) && (outValue2.ToString() == OPT_IN) && !String.IsNullOrEmpty(appDeployedID) && !String.IsNullOrEmpty(appDeployedUUID) && !String.IsNullOrEmpty(appStackType))
+            if (!String.IsNullOrEmpty(telemetryUserOption) && (telemetryUserOption == OPT_IN) && !String.IsNullOrEmpty(appDeployedID) && !String.IsNullOrEmpty(appDeployedUUID) && !String.IsNullOrEmpty(appStackType))
             {
                 _Log.I("[TelemetryInteroper] appStackType : " + appStackType);
 
@@ -235,7 +235,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             else
             {
                 _Log.I("[TelemetryInteroper] Stop uploading Telemetry data");
-                if (outValue2 != OPT_IN)
+                if (telemetryUserOption != OPT_IN)
                     _Log.I("[TelemetryInteroper] OptIn is false");
                 if (String.IsNullOrEmpty(appDeployedID))
                     _Log.I("[TelemetryInteroper] appDeployedID is null");
@@ -257,48 +257,48 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             // with no errors.
             TelemetryEvent.PrintJobResult printJobResult = new TelemetryEvent.PrintJobResult { errorRecoveryResult = TelemetryEvent.ERROR_RECOVERY_STATUS.NO_ERROR, numOfErrors = 0, printResult = TelemetryEvent.CLIENT_STATUS.SUCCESS, printerState = "", responseCode = "", statusCode="", deliveryType = TelemetryEvent.DELIVERY_TYPE.CLOUD };
 
-            string outValue;
-            GetParameterInitValue(pt, DOCUMENT_EVENT_JOB_REPO_PATH, out outValue, out UcdeAppPath);
-            string outValue1;
-            GetOptionNameAttribute(pt, JOB_TELEMETRY_USER_OPTION, out outValue1);
-            string outValueType2, appDeployedID;
-            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_ID, out outValueType2, out appDeployedID);
-            string outValueType3, appDeployedUUID;
-            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_UUID, out outValueType3, out appDeployedUUID);
-            string outValueType4, outValue4;
-            GetParameterInitValue(pt, DOCUMENT_APP_STACK_TYPE, out outValueType4, out outValue4);
-            string outValue5;
-            GetOptionNameAttribute(pt, JOB_DEVICE_LANGUAGE, out outValue5);
-            string outValueType6, outValue6;
-            GetPropertyValue(pt, JOB_CLOUD_DESTNAME, out outValueType6, out outValue6);
-            string outValue7;
-            GetOptionNameAttribute(pt, JOB_DESTINATION, out outValue7);
-            string outValueType8, outValue8;
-            GetPropertyValue(pt, JOB_ASK_DEST_CONFIRM_ALWAYS, out outValueType8, out outValue8);
-            string outValueType9, outValue9;
-            GetPropertyValue(pt, JOB_SHOW_PRINTING_TO, out outValueType9, out outValue9);
+            string repoPathType;
+            GetParameterInitValue(pt, DOCUMENT_EVENT_JOB_REPO_PATH, out repoPathType, out UcdeAppPath);
+            string telemetryUserOption;
+            GetOptionNameAttribute(pt, JOB_TELEMETRY_USER_OPTION, out telemetryUserOption);
+            string appDeployedIDValueType, appDeployedID;
+            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_ID, out appDeployedIDValueType, out appDeployedID);
+            string appDeployedUUIDValueType, appDeployedUUID;
+            GetParameterInitValue(pt, DOCUMENT_APP_DEPLOYED_UUID, out appDeployedUUIDValueType, out appDeployedUUID);
+            string appStackTypeValueType, ticketAppStackType;
+            GetParameterInitValue(pt, DOCUMENT_APP_STACK_TYPE, out appStackTypeValueType, out ticketAppStackType);
+            string jobDeviceLanguage;
+            GetOptionNameAttribute(pt, JOB_DEVICE_LANGUAGE, out jobDeviceLanguage);
+            string cloudDestNameValueType, cloudDestName;
+            GetPropertyValue(pt, JOB_CLOUD_DESTNAME, out cloudDestNameValueType, out cloudDestName);
+            string jobDestination;
+            GetOptionNameAttribute(pt, JOB_DESTINATION, out jobDestination);
+            string askDestConfirmAlwaysValueType, askDestConfirmAlways;
+            GetPropertyValue(pt, JOB_ASK_DEST_CONFIRM_ALWAYS, out askDestConfirmAlwaysValueType, out askDestConfirmAlways);
+            string showPrintingToValueType, showPrintingTo;
+            GetPropertyValue(pt, JOB_SHOW_PRINTING_TO, out showPrintingToValueType, out showPrintingTo);
 
-            string outValueType10, JobPrinterUUID;
-            GetPropertyValue(pt, JOB_PRINTER_UUID, out outValueType10, out JobPrinterUUID);
+            string jobPrinterUUIDValueType, JobPrinterUUID;
+            GetPropertyValue(pt, JOB_PRINTER_UUID, out jobPrinterUUIDValueType, out JobPrinterUUID);
 
-            string outValueType11, JobProductNumber;
-            GetPropertyValue(pt, JOB_PRODUCT_NUMBER, out outValueType11, out JobProductNumber);
+            string jobProductNumberValueType, JobProductNumber;
+            GetPropertyValue(pt, JOB_PRODUCT_NUMBER, out jobProductNumberValueType, out JobProductNumber);
 
-            string outValueType12, JobMDL;
-            GetPropertyValue(pt, JOB_MDL, out outValueType12, out JobMDL);
+            string jobMDLValueType, JobMDL;
+            GetPropertyValue(pt, JOB_MDL, out jobMDLValueType, out JobMDL);
 
-            string outValueType13, JobDeliveryProtocol;
-            GetParameterInitValue(pt, JOB_DELIVERY_PROTOCOL, out outValueType13, out JobDeliveryProtocol);
+            string jobDeliveryProtocolValueType, JobDeliveryProtocol;
+            GetParameterInitValue(pt, JOB_DELIVERY_PROTOCOL, out jobDeliveryProtocolValueType, out JobDeliveryProtocol);
 
-            string outValueType14, RmoteDeliveryProtocol;
-            GetPropertyValue(pt, REMOTE_DELIVERY_TYPE, out outValueType14, out RmoteDeliveryProtocol);
+            string remoteDeliveryTypeValueType, RmoteDeliveryProtocol;
+            GetPropertyValue(pt, REMOTE_DELIVERY_TYPE, out remoteDeliveryTypeValueType, out RmoteDeliveryProtocol);
 
-            if (!String.IsNullOrEmpty(outValue7) && (outValue7.CompareTo(JOB_DESTINATION_PUSH_TO_CLIENT) == 0))
+            if (!String.IsNullOrEmpty(jobDestination) && (jobDestination.CompareTo(JOB_DESTINATION_PUSH_TO_CLIENT) == 0))
             { 
                 try
                 {
                     // Read the printResult from UWP and combine the printResult with Telemetry Data required by PW.
-                    TelemetryEvent.TelemetryInfo t = Json_Nova.JsonConvert.DeserializeObject<TelemetryEvent.TelemetryInfo>(jsonPrintResult);
+                    TelemetryEvent.TelemetryInfo t = JsonConvert.DeserializeObject<TelemetryEvent.TelemetryInfo>(jsonPrintResult);
 
                     var resultFilename = string.Format("RemotePrintingResult_{0}_{1}.json", t.jobId, t.port);
                     // jobId and port come from the result JSON. This check keeps them from adding
@@ -313,7 +313,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     // is read only after its writer has finished.
                     TelemetryRemoteWaitMutex.Wait(resultFilename);
                     _Log.I("[TelemetryInteroper] mutex is set.");
-                    printJobResult = Json_Nova.JsonConvert.DeserializeObject<TelemetryEvent.PrintJobResult>(File.ReadAllText(resultJsonFile));
+                    printJobResult = JsonConvert.DeserializeObject<TelemetryEvent.PrintJobResult>(File.ReadAllText(resultJsonFile));
 
                     // Deleted after a successful read, so each result file is used once. If
                     // reading fails, the defaults from the initializer stay in place: success, no
@@ -328,21 +328,21 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
             // The cloud delivery type is read only for PushToClient. For every other destination
             // it stays empty, and the destination mappings ignore it.
-            if (!String.IsNullOrEmpty(outValue7) && (outValue7.CompareTo(JOB_DESTINATION_PUSH_TO_CLIENT) == 0))
+            if (!String.IsNullOrEmpty(jobDestination) && (jobDestination.CompareTo(JOB_DESTINATION_PUSH_TO_CLIENT) == 0))
             {
-                string outValueType18;
-                GetParameterInitValue(pt, JOB_CLOUD_DELIVERY_TYPE, out outValueType18, out jobCloudDeliveryType);
+                string jobCloudDeliveryTypeValueType;
+                GetParameterInitValue(pt, JOB_CLOUD_DELIVERY_TYPE, out jobCloudDeliveryTypeValueType, out jobCloudDeliveryType);
             }
-            if (!String.IsNullOrEmpty(outValue4))
+            if (!String.IsNullOrEmpty(ticketAppStackType))
             {
-                appStackType = outValue4;
+                appStackType = ticketAppStackType;
             }
             // Upload goes ahead only when the user chose OptIn and every ticket value used below
             // is present. If any one is missing, nothing is sent and the method returns false.
-            if (!String.IsNullOrEmpty(outValue1) && (outValue1.ToString() == OPT_IN) &&
+            if (!String.IsNullOrEmpty(telemetryUserOption) && (telemetryUserOption == OPT_IN) &&
                 !String.IsNullOrEmpty(appDeployedID) && !String.IsNullOrEmpty(appDeployedUUID) && !String.IsNullOrEmpty(appStackType) &&
-                !String.IsNullOrEmpty(outValue6) && !String.IsNullOrEmpty(outValue5) && !String.IsNullOrEmpty(outValue7) &&
-                !String.IsNullOrEmpty(outValue8) && !String.IsNullOrEmpty(outValue9))
+                !String.IsNullOrEmpty(cloudDestName) && !String.IsNullOrEmpty(jobDeviceLanguage) && !String.IsNullOrEmpty(jobDestination) &&
+                !String.IsNullOrEmpty(askDestConfirmAlways) && !String.IsNullOrEmpty(showPrintingTo))
             {
                 _Log.I("[TelemetryInteroper] appStackType : " + appStackType);
                 _DriverName = GetDriverName(env, UCDEConstants.DriverName);
@@ -351,13 +351,13 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
                 // For local network devices the print result comes straight from jsonPrintResult
                 // instead of a result file. Null or malformed JSON throws here.
-                if (!String.IsNullOrEmpty(outValue7) && (outValue7.CompareTo(JOB_DESTINATION_LOCAL_NW_DEVICE) == 0))
+                if (!String.IsNullOrEmpty(jobDestination) && (jobDestination.CompareTo(JOB_DESTINATION_LOCAL_NW_DEVICE) == 0))
                 {
                     // Read the printResult from UWP and combine the printResult with Telemetry Data required by PW.
-                    printJobResult = Json_Nova.JsonConvert.DeserializeObject<TelemetryEvent.PrintJobResult>(jsonPrintResult);
+                    printJobResult = JsonConvert.DeserializeObject<TelemetryEvent.PrintJobResult>(jsonPrintResult);
                 }
 
-                var jobEvent = Json_Nova.JsonConvert.DeserializeObject<TelemetryEvent.JobEvent>(json);
+                var jobEvent = JsonConvert.DeserializeObject<TelemetryEvent.JobEvent>(json);
                 // Last() throws when jobPrintFeatures is empty, so the incoming JSON must carry at
                 // least one print feature.
                 var callbackFeatures = (jobEvent.jobPrintFeatures).Last();
@@ -389,7 +389,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     mdlCodeDic.Add((int)TelemetryConstants.EventProperty.FeatureValue, JobMDL);
                     tf.Append((int)TelemetryConstants.EventProperty.ProductFeature, mdlCodeDic);
                 }
-                if (!String.IsNullOrEmpty(outValue7))
+                if (!String.IsNullOrEmpty(jobDestination))
                 {
                     var deliveryProtocolDic = new Dictionary<int, object>();
                     deliveryProtocolDic.Add((int)TelemetryConstants.EventProperty.FeatureIndex, (printFeatureIndex + 3));
@@ -398,12 +398,12 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     // For LocalNW_Device or PushToClient with no protocol value, the entry is
                     // appended without a FeatureValue. Only the other destinations fall back to
                     // "None".
-                    if (outValue7.CompareTo(JOB_DESTINATION_LOCAL_NW_DEVICE) == 0)
+                    if (jobDestination.CompareTo(JOB_DESTINATION_LOCAL_NW_DEVICE) == 0)
                     {
                         if (!String.IsNullOrEmpty(JobDeliveryProtocol))
                             deliveryProtocolDic.Add((int)TelemetryConstants.EventProperty.FeatureValue, JobDeliveryProtocol);
                     }
-                    else if (outValue7.CompareTo(JOB_DESTINATION_PUSH_TO_CLIENT) == 0)
+                    else if (jobDestination.CompareTo(JOB_DESTINATION_PUSH_TO_CLIENT) == 0)
                     {
                         if (!String.IsNullOrEmpty(RmoteDeliveryProtocol))
                             deliveryProtocolDic.Add((int)TelemetryConstants.EventProperty.FeatureValue, RmoteDeliveryProtocol);
@@ -424,8 +424,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 string DriverVersion = GetDriverVersion();
                 tf.Set((int)TelemetryConstants.EventProperty.DriverVersion, DriverVersion);
 
-                tf.Set((int)TelemetryConstants.EventProperty.UserConfirmation, GetConfirmValue(outValue8, outValue9));
-                tf.Set((int)TelemetryConstants.EventProperty.DestinationDelieveryType, GetJobDestinationDeliveryResult(outValue7, jobCloudDeliveryType));
+                tf.Set((int)TelemetryConstants.EventProperty.UserConfirmation, GetConfirmValue(askDestConfirmAlways, showPrintingTo));
+                tf.Set((int)TelemetryConstants.EventProperty.DestinationDelieveryType, GetJobDestinationDeliveryResult(jobDestination, jobCloudDeliveryType));
                 tf.Set((int)TelemetryConstants.EventProperty.DeliveryStatus, GetDeliveryResult(printJobResult.printResult, printJobResult.errorRecoveryResult));
 
                 if (printJobResult.numOfErrors > 0)
@@ -495,8 +495,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     }
                 }
 
-                tf.Set((int)TelemetryConstants.EventProperty.DestinationType, GetJobDestination(outValue7, jobCloudDeliveryType));
-                tf.Set((int)TelemetryConstants.EventProperty.OSLanguage, GetJobDeviceLanguage(outValue5));
+                tf.Set((int)TelemetryConstants.EventProperty.DestinationType, GetJobDestination(jobDestination, jobCloudDeliveryType));
+                tf.Set((int)TelemetryConstants.EventProperty.OSLanguage, GetJobDeviceLanguage(jobDeviceLanguage));
                 if (!String.IsNullOrEmpty(JobPrinterUUID))
                 {
                     tf.Set((int)TelemetryConstants.EventProperty.CdmPrinterId, JobPrinterUUID);
@@ -504,11 +504,11 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 }
                 else
                 {
-                    tf.Set((int)TelemetryConstants.EventProperty.CdmPrinterId, outValue6);
-                    tf.Set((int)TelemetryConstants.EventProperty.JobPrinterId, outValue6);
+                    tf.Set((int)TelemetryConstants.EventProperty.CdmPrinterId, cloudDestName);
+                    tf.Set((int)TelemetryConstants.EventProperty.JobPrinterId, cloudDestName);
                 }
-                tf.Set((int)TelemetryConstants.EventProperty.DocDestinationType, GetJobDestination(outValue7, jobCloudDeliveryType));
-                tf.Set((int)TelemetryConstants.EventProperty.DocDevice, GetJobDeviceLanguage(outValue5));
+                tf.Set((int)TelemetryConstants.EventProperty.DocDestinationType, GetJobDestination(jobDestination, jobCloudDeliveryType));
+                tf.Set((int)TelemetryConstants.EventProperty.DocDevice, GetJobDeviceLanguage(jobDeviceLanguage));
                 tf.AppendArray((int)TelemetryConstants.EventProperty.OriginatorDetail);
 
                 //ValidateJSONSchema
@@ -546,8 +546,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
 
                     //Check document Path is exist and create folder if not.
 
-                    if (!Directory.Exists((string)UcdeAppPath))
-                    { Directory.CreateDirectory((string)UcdeAppPath); }
+                    if (!Directory.Exists(UcdeAppPath))
+                    { Directory.CreateDirectory(UcdeAppPath); }
                     //Write data to json file
                     File.WriteAllText(targetDataFile, TelemetryDataJson);
                     if (!string.IsNullOrEmpty(TelemetryDataJsonFiltered))
@@ -580,7 +580,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             else
             {
                 _Log.I("[TelemetryInteroper] Stop uploading Telemetry data");
-                if (outValue1 != OPT_IN)
+                if (telemetryUserOption != OPT_IN)
                     _Log.I("[TelemetryInteroper] OptIn is false");
                 if (String.IsNullOrEmpty(appDeployedID))
                     _Log.I("[TelemetryInteroper] appDeployedID is null");
@@ -812,10 +812,10 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     Console.WriteLine("json schema invalid, {0}", msg);
                 }
             }
-            catch (Exception driverVersionEx)
+            catch (Exception ex)
             {
                 _Log.E("[TelemetryInteroper] Failed to initialize originator");
-                _Log.E("[TelemetryInteroper] " + driverVersionEx.Message);
+                _Log.E("[TelemetryInteroper] " + ex.Message);
             }
         }
 
@@ -848,7 +848,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             {
                 // A missing PRINTER_QUEUE element throws NullReferenceException. That is caught,
                 // and the default name is used as the queue name.
-                queueName = env.Element("PRINTER_QUEUE").Value.ToString();
+                queueName = env.Element("PRINTER_QUEUE").Value;
                 if (string.IsNullOrEmpty(queueName))
                 {
                     queueName = DefaultDriverName;
