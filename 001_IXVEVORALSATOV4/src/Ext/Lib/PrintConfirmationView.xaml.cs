@@ -370,7 +370,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             {
                 // Takes the view model's updated print ticket only when the model's IP address
                 // differs from the current one and an updated ticket exists.
-                if ((this.DataContext as PrintConfirmationViewModel) is PrintConfirmationViewModel vm &&
+                if (this.DataContext is PrintConfirmationViewModel vm &&
                     vm.Model.IPAddress != PTModel.ParseIPAddress(_CurrentDevicePT) &&
                     vm.Model.UpdatedPTXml != null)
                 {
@@ -385,10 +385,10 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 {
                     try
                     {
-                        var vm2 = this.DataContext as PrintConfirmationViewModel;
+                        var viewModel = this.DataContext as PrintConfirmationViewModel;
                         // The private pickup request is sent only when the toggle differs from the
                         // model's value, so an unchanged toggle costs no service call.
-                        if (vm2 != null && vm2.Model.PrivatePickupToggleChecked != vm2.PrivatePickupToggleChecked)
+                        if (viewModel != null && viewModel.Model.PrivatePickupToggleChecked != viewModel.PrivatePickupToggleChecked)
                         {
                             var privatePickupResult = await _UCDEInteroper.SetPrivatePickup(_CurrentDevicePT, ui_PrivatePickupToggle.IsChecked == true);
                             updatedPT = _CurrentDevicePT = XElement.Parse(privatePickupResult[AppServiceCommandKey.PrivatePickup.PT]);
@@ -429,9 +429,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                     {
                         // The result is rebuilt, not edited, so only its print ticket is swapped
                         // for the one with the new pickup setting or printer address.
-                        var tempDestinationResult = new DestinationDeviceInfoArgument(_DestinationResult.Deviceinfo, _DestinationResult.DialogResult,
+                        _DestinationResult = new DestinationDeviceInfoArgument(_DestinationResult.Deviceinfo, _DestinationResult.DialogResult,
                             _DestinationResult.IsSaveCurrentValue, updatedPT.ToString(), _DestinationResult.IsUpdated);
-                        _DestinationResult = tempDestinationResult;
                     }
                 }
 
@@ -538,8 +537,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
             var bar = (Border)PrintButton.Template.FindName("AnimationBorder", PrintButton);
             // The bar fills the 94-pixel Print button in 5 s, one second before the 6 s timer
             // fires.
-            var animpro1 = new DoubleAnimation() { From = 0, To = 94, Duration = new Duration(TimeSpan.FromMilliseconds(5000)) };
-            bar.BeginAnimation(Border.WidthProperty, animpro1);
+            var widthAnimation = new DoubleAnimation() { From = 0, To = 94, Duration = new Duration(TimeSpan.FromMilliseconds(5000)) };
+            bar.BeginAnimation(Border.WidthProperty, widthAnimation);
         }
 
         /// <summary>

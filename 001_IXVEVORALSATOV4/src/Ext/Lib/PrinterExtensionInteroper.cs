@@ -241,18 +241,18 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                 {
                     if (user.ToLower().Contains(userAccount.ToLower()))
                     {
-                        string[] replaceString = user.Split(':');
-                        if (replaceString.Count() == 2)
+                        string[] userAndValue = user.Split(':');
+                        if (userAndValue.Count() == 2)
                         {
-                            if (replaceString[0].Equals(userAccount, StringComparison.OrdinalIgnoreCase))
+                            if (userAndValue[0].Equals(userAccount, StringComparison.OrdinalIgnoreCase))
                             {
-                                string onlyValue = replaceString[1].ToString();
+                                string onlyValue = userAndValue[1];
                                 if (string.IsNullOrEmpty(onlyValue)) { break; }
                                     
                                 // Convert value string to List<string>
-                                var fixedString = onlyValue.Split('_').ToList();
+                                var valueParts = onlyValue.Split('_').ToList();
 
-                                if (fixedString.Count > 0 && fixedString[0].Equals("True", StringComparison.OrdinalIgnoreCase)) 
+                                if (valueParts.Count > 0 && valueParts[0].Equals("True", StringComparison.OrdinalIgnoreCase)) 
                                 {
                                     optIn = true;
                                 }

@@ -161,33 +161,33 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
         /// </summary>
         public string getRemoteStatus(string printJobResult)
         {
-            string errorCode = string.Format("{0}", 12);
+            string errorCode = "12";
 
             switch (printJobResult)
             {
                 case ValueSet_Failed_Reason_LoginFailed:
-                    errorCode = string.Format("{0}", 7);
+                    errorCode = "7";
                     break;
                 case ValueSet_Failed_Reason_SetJobAttributesFailed:
-                    errorCode = string.Format("{0}", 8);
+                    errorCode = "8";
                     break;
                 case ValueSet_Failed_Reason_PrinterNotAvailable:
-                    errorCode = string.Format("{0}", 9);
+                    errorCode = "9";
                     break;
                 case ValueSet_Failed_Reason_ReadyToSendFailed:
-                    errorCode = string.Format("{0}", 10);
+                    errorCode = "10";
                     break;
                 case ValueSet_Failed_Reason_UploaddingFailed:
-                    errorCode = string.Format("{0}", 11);
+                    errorCode = "11";
                     break;
                 case ValueSet_Failed_Reason_PrintingCompleteFailed:
-                    errorCode = string.Format("{0}", 12);
+                    errorCode = "12";
                     break;
                 case ValueSet_Failed_Reason_SavePrintDataFailed:
-                    errorCode = string.Format("{0}", 14);
+                    errorCode = "14";
                     break;
                 case ValueSet_Failed_Reason_RequestJobRepositoryFailed:
-                    errorCode = string.Format("{0}", 13);
+                    errorCode = "13";
                     break;
                 default:
                     break;
@@ -304,12 +304,12 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                                 string ticketFilePath = packageProps.SourcePath + "\\" + packageProps.DefaultPrintTicketFile;
                                 // The ticket file is read only if it is itself inside the package
                                 // folder.
-                                string val = IsPathInsideFolder(ticketFilePath, printBoxFolder)
+                                string ticketRepoPath = IsPathInsideFolder(ticketFilePath, printBoxFolder)
                                     ? XElement.Parse(File.ReadAllText(ticketFilePath)).XPathSelectElement("//psf:ParameterInit[@name='ns0000:DocumentEventJobRepoPath']/psf:Value", nsmgr)?.Value
                                     : null;
-                                if (!string.IsNullOrEmpty(val) && IsPathInsideFolder(val, printBoxFolder))
+                                if (!string.IsNullOrEmpty(ticketRepoPath) && IsPathInsideFolder(ticketRepoPath, printBoxFolder))
                                 {
-                                    telemetryRepoPath = val;
+                                    telemetryRepoPath = ticketRepoPath;
                                 }
                             }
                             catch
@@ -340,14 +340,14 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                                 telemetryPrintJobResult.printResult = IXVEVO.OneDriver.Telemetry.Lib.TelemetryEvent.CLIENT_STATUS.FAILED;
                                 telemetryPrintJobResult.numOfErrors = 1;
                                 telemetryPrintJobResult.statusCode = getRemoteStatus(retValue["Reason"]);
-                                result = "[" + retValue["Reason"] + "] " + "_Failed to print job(UCDEAppServiceInteroper.RequestPrintJob(jobID))"; ;
+                                result = "[" + retValue["Reason"] + "] " + "_Failed to print job(UCDEAppServiceInteroper.RequestPrintJob(jobID))";
                             }
                             else
                             {
                                 telemetryPrintJobResult.printResult = IXVEVO.OneDriver.Telemetry.Lib.TelemetryEvent.CLIENT_STATUS.FAILED;
                                 telemetryPrintJobResult.numOfErrors = 1;
                                 telemetryPrintJobResult.statusCode = getRemoteStatus(ValueSet_Failed_Reason_PrintingCompleteFailed);
-                                result = "_Failed to print job(UCDEAppServiceInteroper.RequestPrintJob(jobID))"; ;
+                                result = "_Failed to print job(UCDEAppServiceInteroper.RequestPrintJob(jobID))";
                             }
                         }
 
@@ -356,14 +356,14 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib
                         // they cannot change the result.
                         if(retValue.ContainsKey("Value") && !SaveCloudJob && IsPathInsideFolder(packageProps.SourcePath, printBoxFolder))
                         {
-                            DirectoryInfo files = new DirectoryInfo(packageProps.SourcePath);
+                            DirectoryInfo packageFolder = new DirectoryInfo(packageProps.SourcePath);
                             try
                             {
-                                foreach (FileInfo file in files.EnumerateFiles())
+                                foreach (FileInfo file in packageFolder.EnumerateFiles())
                                 {
                                     file.Delete();
                                 }
-                                files.Delete(true);
+                                packageFolder.Delete(true);
                             }
                             catch (Exception)
                             {

@@ -317,13 +317,12 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib.Model
             try
             {
                 XElement deviceImageElement = ptXml.XPathSelectElement("//psf:Property[@name='ns0000:UCDEProperties']/psf:Property[@name='ns0000:DeviceImagePath']/psf:Value", PrintSchemaNamespaceManager.Instance);
-                string devCon = deviceImageElement?.Value?.ToString();
-                if (!string.IsNullOrEmpty(devCon))
+                string imagePath = deviceImageElement?.Value?.ToString();
+                if (!string.IsNullOrEmpty(imagePath))
                 {
-                    string resolvedPath = devCon;
-                    if (new FileInfo(resolvedPath).Exists)
+                    if (new FileInfo(imagePath).Exists)
                     {
-                        deviceImage = resolvedPath;
+                        deviceImage = imagePath;
                     }
                 }
             }
@@ -460,8 +459,7 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib.Model
             {
                 // The toggle is checked only when the delivery type is PrivatePickup, compared
                 // without regard to case.
-                bool value = string.Compare(pickupSelectedCopySetting.Value.ToString(), "PrivatePickup", StringComparison.OrdinalIgnoreCase) == 0 ? true : false;
-                this.PrivatePickupToggleChecked = value;
+                this.PrivatePickupToggleChecked = string.Compare(pickupSelectedCopySetting.Value.ToString(), "PrivatePickup", StringComparison.OrdinalIgnoreCase) == 0 ? true : false;
             }
         }
 
@@ -516,8 +514,8 @@ namespace IXVEVO.RALSATO.V4.Ext.Lib.Model
                     JToken reason;
                     if (item.TryGetValue("reason", out reason))
                     {
-                        string val = reason?.ToString();
-                        if (val.Equals(reasonName, StringComparison.InvariantCultureIgnoreCase))
+                        string reasonText = reason?.ToString();
+                        if (reasonText.Equals(reasonName, StringComparison.InvariantCultureIgnoreCase))
                         {
                             result = true;
                             break;
