@@ -18,8 +18,8 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.Util
 
         public static string Encrypt(string inputstring)
         {
-            var key = GetASCIIBytes("<xor-key-placeholder>"); string s1 = inputstring;
-            byte[] plainText = GetBytes(s1);
+            var key = GetASCIIBytes("<xor-key-placeholder>");
+            byte[] plainText = GetBytes(inputstring);
             for (int i = 0; i < plainText.Length; i++)
             {
                 plainText[i] ^= key[i % key.Length];
@@ -30,14 +30,14 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.Util
 
         public static string Decrypt(string inputPW)
         {
-            var key = GetASCIIBytes("<xor-key-placeholder>"); string s2 = inputPW;
-            var cipher3 = System.Convert.FromBase64String(s2);
-            for (int j = 0; j < cipher3.Length; j++)
+            var key = GetASCIIBytes("<xor-key-placeholder>");
+            var cipher = System.Convert.FromBase64String(inputPW);
+            for (int j = 0; j < cipher.Length; j++)
             {
-                cipher3[j] ^= key[j % key.Length];
+                cipher[j] ^= key[j % key.Length];
             }
 
-            return Encoding.Unicode.GetString(cipher3);
+            return Encoding.Unicode.GetString(cipher);
         }
     }
 

@@ -248,15 +248,13 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
                 }
                 else
                 {
-                    var nsPrint = "http://schemas.microsoft.com/windows/2003/08/printing/printschemaframework";
-                    var nsXsi = "http://www.w3.org/2001/XMLSchema-instance";
-                    XNamespace maP = nsPrint;
-                    XNamespace mnsP = nsXsi;
+                    XNamespace psfNamespace = "http://schemas.microsoft.com/windows/2003/08/printing/printschemaframework";
+                    XNamespace xsiNamespace = "http://www.w3.org/2001/XMLSchema-instance";
 
-                    aggregationModel.OutPT.XmlDocument.Add(new XElement(maP + "ParameterInit",
+                    aggregationModel.OutPT.XmlDocument.Add(new XElement(psfNamespace + "ParameterInit",
                          new XAttribute("name", "ns0000:DocumentEJAUserAccessCode"),
-                             new XElement(maP + "Value",
-                             new XAttribute(mnsP + "type", "xsd:string"))));
+                             new XElement(psfNamespace + "Value",
+                             new XAttribute(xsiNamespace + "type", "xsd:string"))));
                     aggregationModel.OutPT.XmlDocument.XPathSelectElement(
                         JobAccountControlViewModel.XPathAccessCode, PrintSchemaNamespaceManager.Instance).Value = this.JobAccountControlVM.Value;
                 }
@@ -466,31 +464,31 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
             this._ImagePath1 = this._ImagePath2 = this._ImagePath3 = string.Empty;
             this._textFirstPart = this._textSecondPart = string.Empty;
 
-            var tempXmlElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionText1']/psf:Value", PrintSchemaNamespaceManager.Instance);
-            this._textFirstPart = (tempXmlElement == null) ? "" : this.GetLocalisedString(tempXmlElement.Value);
+            var instructionValueElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionText1']/psf:Value", PrintSchemaNamespaceManager.Instance);
+            this._textFirstPart = (instructionValueElement == null) ? "" : this.GetLocalisedString(instructionValueElement.Value);
 
-            tempXmlElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionText2']/psf:Value", PrintSchemaNamespaceManager.Instance);
-            this._textSecondPart = (tempXmlElement == null) ? "" : this.GetLocalisedString(tempXmlElement.Value);
+            instructionValueElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionText2']/psf:Value", PrintSchemaNamespaceManager.Instance);
+            this._textSecondPart = (instructionValueElement == null) ? "" : this.GetLocalisedString(instructionValueElement.Value);
 
-            tempXmlElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionImage1']/psf:Value", PrintSchemaNamespaceManager.Instance);
-            if (tempXmlElement != null)
+            instructionValueElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionImage1']/psf:Value", PrintSchemaNamespaceManager.Instance);
+            if (instructionValueElement != null)
             {
-                var value = this.ValidateImageName(tempXmlElement.Value);
-                this._ImagePath1 = (tempXmlElement == null) ? "" : "../Asset/Image/" + value;
+                var value = this.ValidateImageName(instructionValueElement.Value);
+                this._ImagePath1 = "../Asset/Image/" + value;
             }
 
-            tempXmlElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionImage2']/psf:Value", PrintSchemaNamespaceManager.Instance);
-            if (tempXmlElement != null)
+            instructionValueElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionImage2']/psf:Value", PrintSchemaNamespaceManager.Instance);
+            if (instructionValueElement != null)
             {
-                var value = this.ValidateImageName(tempXmlElement.Value);
-                this._ImagePath2 = (tempXmlElement == null) ? "" : "../Asset/Image/" + value;
+                var value = this.ValidateImageName(instructionValueElement.Value);
+                this._ImagePath2 = "../Asset/Image/" + value;
             }
 
-            tempXmlElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionImage3']/psf:Value", PrintSchemaNamespaceManager.Instance);
-            if (tempXmlElement != null)
+            instructionValueElement = AggregationModel.Instance.InPT.XmlDocument.XPathSelectElement(@"//psf:ParameterInit[@name='ns0000:JobManualDuplexInstructionImage3']/psf:Value", PrintSchemaNamespaceManager.Instance);
+            if (instructionValueElement != null)
             {
-                var value = this.ValidateImageName(tempXmlElement.Value);
-                this._ImagePath3 = (tempXmlElement == null) ? "" : "../Asset/Image/" + value;
+                var value = this.ValidateImageName(instructionValueElement.Value);
+                this._ImagePath3 = "../Asset/Image/" + value;
             }
         }
 
@@ -539,11 +537,11 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
             var finalString = string.Empty;
             if (!string.IsNullOrEmpty(value))
             {
-                var sp = value.Split(',');
+                var stringKeys = value.Split(',');
 
-                for (var i = 0; i < sp.Length; i++)
+                for (var i = 0; i < stringKeys.Length; i++)
                 {
-                    finalString += StringDictionary.Instance.GetString(sp[i]);
+                    finalString += StringDictionary.Instance.GetString(stringKeys[i]);
                 }
             }
 
@@ -560,8 +558,8 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
                     if (this.isRTL())
                     {
                         var image = System.IO.Path.ChangeExtension(imgName, null) + "Rtl" + System.IO.Path.GetExtension(imgName);
-                        var obj = this.resources.GetObject("Asset/Image/" + image, true);
-                        if (obj != null)
+                        var imageResource = this.resources.GetObject("Asset/Image/" + image, true);
+                        if (imageResource != null)
                         {
                             resource = image;
                         }
@@ -569,8 +567,8 @@ namespace IXVEVO.OneDriver.V4.DynamicDialogAgent.ViewModel
 
                     if (string.IsNullOrEmpty(resource))
                     {
-                        var obj = this.resources.GetObject("Asset/Image/" + imgName, true);
-                        if (obj != null)
+                        var imageResource = this.resources.GetObject("Asset/Image/" + imgName, true);
+                        if (imageResource != null)
                         {
                             resource = imgName;
                         }
